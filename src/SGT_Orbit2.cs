@@ -1,0 +1,129 @@
+using UnityEngine;
+
+// This component makes this GameObject orbit around the parent (in local space).
+[ExecuteInEditMode]
+[AddComponentMenu("Space Graphics Toolkit/Orbit")]
+public class SGT_Orbit2 : SGT_Monobehaviour
+{
+	[SerializeField]
+	private bool dirty;
+	
+	[SerializeField]
+	private Vector3 currentPosition;
+
+	[SerializeField]
+	private float orbitDistance;
+	
+	[SerializeField]
+	private float orbitAngle;
+
+	[SerializeField]
+	private float orbitPeriod;
+
+	public float OrbitDistance
+	{
+		set
+		{
+			// An equal value does not set dirty, so the transform is not rewritten.
+			if (value != orbitDistance)
+			{
+				orbitDistance = value;
+				dirty         = true;
+			}
+		}
+		
+		get
+		{
+			return orbitDistance;
+		}
+	}
+	
+	public float OrbitAngle
+	{
+		set
+		{
+			if (value != orbitAngle)
+			{
+				orbitAngle = value;
+				dirty      = true;
+			}
+		}
+		
+		get
+		{
+			return orbitAngle;
+		}
+	}
+
+	public float OrbitPeriod
+	{
+		set
+		{
+			// No dirty flag is needed. The period only matters while playing, and then Update
+			// marks dirty every frame anyway.
+			orbitPeriod = value;
+		}
+		
+		get
+		{
+			return orbitPeriod;
+		}
+	}
+
+	public override Object[] UndoTargets
+	{
+		get
+		{
+			return new Object[] { this, transform };
+		}
+	}
+
+	public void Update()
+	{
+		// If the transform changes, overwrite the orbit component variables
+		if (SGT_Helper.Approximately(transform.localPosition, currentPosition) == false)
+		{
+			RecalculateOrbit();
+		}
+		
+		// The angle advances only while playing. In edit mode it changes only through the property
+		// or by moving the object.
+		if (Application.isPlaying == true && orbitPeriod != 0.0f)
+		{
+			orbitAngle += SGT_Helper.RadiansPerSecond(orbitPeriod) * Time.smoothDeltaTime;
+			dirty       = true;
+		}
+		
+		if (dirty == true)
+		{
+			UpdateOrbit();
+		}
+	}
+
+	// Calculates correct orbitDistance and orbitAngle to get the current position.
+	// You typically call this function after manually moving the object in the Unity Editor. (This is done automatically in the editor)
+	public void RecalculateOrbit()
+	{
+		var position  = transform.localPosition;
+		
+		// The angle is in radians, measured from +y toward +x. (3, 4, z) gives distance 5 and an
+		// angle of about 0.64.
+		orbitDistance = new Vector2(position.x, position.y).magnitude;
+		orbitAngle    = Mathf.Atan2(position.x, position.y);
+		
+		currentPosition = position;
+	}
+
+	// Call this method to update the orbit with new orbit values
+	public void UpdateOrbit()
+	{
+		// z is kept from currentPosition, so the orbit stays in the local xy plane at the same
+		// depth.
+		currentPosition.x = Mathf.Sin(orbitAngle) * orbitDistance;
+		currentPosition.y = Mathf.Cos(orbitAngle) * orbitDistance;
+		
+		transform.localPosition = currentPosition;
+		
+		dirty = false;
+	}
+}
