@@ -344,7 +344,7 @@ public class ResultsManager : MonoBehaviour {
         System.Collections.Specialized.NameValueCollection data = new System.Collections.Specialized.NameValueCollection();
         data.Add("scoredata", hex);
         
-        client.UploadValuesAsync(new Uri("https://scores.example/creeperworld3/submitScore.php"), "POST", data);
+        client.UploadValuesAsync(new Uri(GameSettings.scoreServer + "submitScore.php"), "POST", data);
     }
     
     #region submit score callback
@@ -390,7 +390,7 @@ public class ResultsManager : MonoBehaviour {
 	}
 
 	IEnumerator RetrieveNameCo () {
-		string url = "http://scores.example/creeperworld3/dmdNameQuery.php";
+		string url = GameSettings.scoreServer + "dmdNameQuery.php";
 		WWWForm form = new WWWForm();
 		form.AddField("gameUID", ResultsManager.missionGUID);
 		WWW www = new WWW(url, form);

@@ -59,7 +59,7 @@ public class ScoreViewerManager : MonoBehaviour {
 	}
 	
 	IEnumerator RetrieveScoresCo () {
-		string url = "http://scores.example/creeperworld3/scoreQuery.php";
+		string url = GameSettings.scoreServer + "scoreQuery.php";
 		WWWForm form = new WWWForm();
 		form.AddField("gameUID", missionGUID);
 		form.AddField("sort", sort);

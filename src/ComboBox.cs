@@ -1,0 +1,3 @@
+// The state of a drop-down list in the editor.
+public class ComboBox {
+}

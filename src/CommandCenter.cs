@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CommandCenter : MonoBehaviour {
+	public TerraformCommandCenter terraformCommandCenter;
+
+	void Awake() {
+		if (terraformCommandCenter == null) {
+			terraformCommandCenter = GetComponent<TerraformCommandCenter>();
+		}
+	}
+}

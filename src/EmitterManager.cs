@@ -1,0 +1,3 @@
+// An emitter or anti-emitter; what it emits is set on its ProducerManager.
+public class EmitterManager : UnitManager {
+}

@@ -1,0 +1,11 @@
+// An artifact that shows its own conversation when collected.
+public class MessageArtifactManager : UnitManager {
+	public MessageDialogManager mdm;
+
+	protected override void Awake() {
+		base.Awake();
+		if (mdm == null) {
+			mdm = gameObject.AddComponent<MessageDialogManager>();
+		}
+	}
+}

@@ -1,0 +1,3 @@
+// The results screen's GUI state.
+public class ResultsGUI {
+}

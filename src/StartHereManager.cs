@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// The indicator that points a new player at the first mission.
+public class StartHereManager : MonoBehaviour {
+}

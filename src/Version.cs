@@ -1,0 +1,3 @@
+public class Version {
+	public const float GAME_VERSION = 1.79f;
+}

@@ -1,0 +1,3 @@
+// Window helpers for the desktop player.
+public class WindowUtil {
+}

@@ -1,0 +1,403 @@
+// Stand-in of the Unity engine (UnityEngine): objects, components and transforms.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int nextID = 1;
+		int instanceID = nextID++;
+		internal bool destroyed;
+		string objectName = string.Empty;
+
+		public virtual string name { get { return objectName; } set { objectName = value; } }
+		public int GetInstanceID() { return instanceID; }
+
+		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
+
+		public static Object Instantiate(Object original) { return Engine.Clone(original); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			Object o = Engine.Clone(original);
+			GameObject go = o as GameObject;
+			if (go != null) { go.transform.position = position; go.transform.rotation = rotation; }
+			return o;
+		}
+		public static void Destroy(Object o) { Engine.Destroy(o); }
+		public static void DestroyImmediate(Object o) { Engine.Destroy(o); }
+		public static void DontDestroyOnLoad(Object o) { GameObject go = o as GameObject; if (go == null && o is Component) go = ((Component)o).gameObject; if (go != null) go.keepOnLoad = true; }
+
+		public static T[] FindObjectsOfType<T>() where T : Component
+		{
+			List<T> found = new List<T>();
+			foreach (GameObject go in Engine.AllObjects())
+				if (go.activeInHierarchy) foreach (Component c in go.components) if (c is T && c) found.Add((T)c);
+			return found.ToArray();
+		}
+
+		public static T FindObjectOfType<T>() where T : Component
+		{
+			T[] all = FindObjectsOfType<T>();
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		internal Object ShallowCopy() { Object o = (Object)MemberwiseClone(); o.instanceID = nextID++; return o; }
+	}
+
+	public class GameObject : Object
+	{
+		public int layer;
+		public string tag = "Untagged";
+		internal bool activeSelf = true;
+		internal bool keepOnLoad;
+		internal List<Component> components = new List<Component>();
+		public Transform transform;
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			transform = new Transform();
+			transform.gameObject = this;
+			components.Add(transform);
+			Engine.roots.Add(this);
+		}
+
+		public bool active { get { return activeSelf; } set { SetActive(value); } }
+
+		public bool activeInHierarchy
+		{
+			get { return activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+		}
+
+		public void SetActive(bool value)
+		{
+			if (activeSelf == value) return;
+			activeSelf = value;
+			if (activeInHierarchy) Engine.Wake(this);
+			else Engine.Sleep(this);
+		}
+
+		public void SetActiveRecursively(bool value)
+		{
+			foreach (Transform child in transform.children.ToArray()) child.gameObject.SetActiveRecursively(value);
+			SetActive(value);
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+		public Component AddComponent(Type t)
+		{
+			Component c = (Component)Activator.CreateInstance(t);
+			c.gameObject = this;
+			components.Add(c);
+			Engine.Added(c);
+			return c;
+		}
+
+		public T GetComponent<T>() where T : class
+		{
+			foreach (Component c in components) if (c is T && !c.destroyed) return c as T;
+			return null;
+		}
+
+		public T GetComponentInChildren<T>() where T : class
+		{
+			T found = GetComponent<T>();
+			if (found != null) return found;
+			foreach (Transform child in transform.children)
+			{
+				found = child.gameObject.GetComponentInChildren<T>();
+				if (found != null) return found;
+			}
+			return null;
+		}
+
+		public T[] GetComponentsInChildren<T>() where T : class
+		{
+			List<T> list = new List<T>();
+			foreach (GameObject go in Engine.Hierarchy(this)) foreach (Component c in go.components) if (c is T && !c.destroyed) list.Add(c as T);
+			return list.ToArray();
+		}
+
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject go in Engine.AllObjects())
+			{
+				if (go.activeInHierarchy && (go.name == name || Engine.PathOf(go).EndsWith("/" + name))) return go;
+			}
+			return null;
+		}
+
+		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			foreach (Component c in components.ToArray()) Engine.Call(c, method, value);
+		}
+
+		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			foreach (GameObject go in Engine.Hierarchy(this)) if (go.activeInHierarchy) go.SendMessage(method, value, options);
+		}
+	}
+
+	public class Component : Object
+	{
+		public GameObject gameObject;
+		internal bool awoken, started;
+
+		public Transform transform { get { return gameObject.transform; } }
+		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
+		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
+		public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
+		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(method, value, options); }
+		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(method, value, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		bool isEnabled = true;
+		public bool enabled
+		{
+			get { return isEnabled; }
+			set
+			{
+				if (isEnabled == value) return;
+				isEnabled = value;
+				if (awoken && gameObject.activeInHierarchy) Engine.Call(this, value ? "OnEnable" : "OnDisable", null);
+			}
+		}
+	}
+
+	public class Coroutine
+	{
+		internal IEnumerator routine;
+		internal object waitFor;
+		internal bool done;
+		internal MonoBehaviour owner;
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public bool useGUILayout = true;
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			Coroutine co = new Coroutine();
+			co.routine = routine;
+			co.owner = this;
+			Engine.coroutines.Add(co);
+			Engine.Step(co);
+			return co;
+		}
+
+		public void StopAllCoroutines()
+		{
+			foreach (Coroutine co in Engine.coroutines) if (co.owner == this) co.done = true;
+		}
+	}
+
+	public class Transform : Component
+	{
+		public Vector3 localPosition;
+		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = Vector3.one;
+		internal Transform parentTransform;
+		internal List<Transform> children = new List<Transform>();
+
+		public Transform parent
+		{
+			get { return parentTransform; }
+			set
+			{
+				if (parentTransform != null) parentTransform.children.Remove(this);
+				else Engine.roots.Remove(gameObject);
+				parentTransform = value;
+				if (value != null) value.children.Add(this);
+				else Engine.roots.Add(gameObject);
+			}
+		}
+
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int i) { return children[i]; }
+
+		public Transform Find(string path)
+		{
+			Transform t = this;
+			foreach (string part in path.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform c in t.children) if (c.gameObject.name == part) { next = c; break; }
+				if (next == null) return null;
+				t = next;
+			}
+			return t;
+		}
+
+		public Vector3 lossyScale
+		{
+			get { return parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return parent == null ? localRotation : parent.rotation * localRotation; }
+			set { localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
+		}
+
+		public Vector3 position
+		{
+			get { return parent == null ? localPosition : parent.TransformPoint(localPosition); }
+			set { localPosition = parent == null ? value : parent.InverseTransformPoint(value); }
+		}
+
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+
+		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 s = lossyScale;
+			Vector3 v = Quaternion.Inverse(rotation) * (p - position);
+			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
+		}
+
+		// Moves along the object's own axes.
+		public void Translate(float x, float y, float z) { position = position + rotation * new Vector3(x, y, z); }
+		public void Translate(Vector3 v) { Translate(v.x, v.y, v.z); }
+	}
+
+	public class Camera : Behaviour
+	{
+		public float orthographicSize = 5f;
+		public bool orthographic = true;
+		public float near = 0.3f;
+		public float far = 1000f;
+		public float farClipPlane { get { return far; } set { far = value; } }
+
+		public static Camera main
+		{
+			get
+			{
+				foreach (GameObject go in Engine.AllObjects())
+				{
+					if (go.tag == "MainCamera" && go.activeInHierarchy)
+					{
+						Camera c = go.GetComponent<Camera>();
+						if (c != null && c.enabled) return c;
+					}
+				}
+				return null;
+			}
+		}
+
+		// An orthographic camera looking along +z: one screen pixel is 2 * orthographicSize / height units.
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			float unit = 2f * orthographicSize / Screen.height;
+			return transform.position + new Vector3((p.x - Screen.width / 2f) * unit, (p.y - Screen.height / 2f) * unit, p.z);
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			float unit = 2f * orthographicSize / Screen.height;
+			Vector3 d = p - transform.position;
+			return new Vector3(d.x / unit + Screen.width / 2f, d.y / unit + Screen.height / 2f, d.z);
+		}
+
+		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
+	}
+
+	public class Collider : Component { }
+	public class BoxCollider : Collider { }
+
+	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity;
+		public float mass = 1f;
+		public bool useGravity = true;
+		public bool isKinematic;
+
+		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+		{
+			if (mode == ForceMode.Force) velocity += force * (Time.fixedDeltaTime / mass);
+			else if (mode == ForceMode.Acceleration) velocity += force * Time.fixedDeltaTime;
+			else if (mode == ForceMode.Impulse) velocity += force / mass;
+			else velocity += force;
+		}
+	}
+
+	public class Texture : Object
+	{
+		public int width, height;
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+		// Reads the size from a PNG's header; false when the bytes are no PNG.
+		public bool LoadImage(byte[] data)
+		{
+			if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
+			width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+			height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+			return true;
+		}
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { Shader s = new Shader(); s.name = name; return s; }
+	}
+
+	public class Material : Object
+	{
+		public Shader shader;
+		public int renderQueue = 2000;
+		public Color color = Color.white;
+		public Texture mainTexture;
+		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : string.Empty; }
+
+		public Material(Material source)
+		{
+			shader = source.shader; renderQueue = source.renderQueue; color = source.color; mainTexture = source.mainTexture;
+			name = source.name;
+			textures = new Dictionary<string, Texture>(source.textures);
+		}
+
+		public void SetTexture(string property, Texture t) { textures[property] = t; }
+		public Texture GetTexture(string property) { Texture t; textures.TryGetValue(property, out t); return t; }
+	}
+
+	public class Mesh : Object { }
+
+	public class MeshFilter : Component
+	{
+		public Mesh sharedMesh;
+		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material sharedMaterial;
+		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+	}
+
+	public class MeshRenderer : Renderer { }
+}
