@@ -31,7 +31,7 @@ public static class Program
 			if (line == "quit") break;
 			if (!Command(line))
 			{
-				Console.WriteLine("commands: click TEXT [N] | type N TEXT | toggle N | pick N K | slide N VALUE | press NAME | point [NAME] | mouse B | hold KEY | release KEY | key KEY | move X Y | drag DX DY [B] | scroll V | resize W H | frames N | quit");
+				Console.WriteLine("commands: click TEXT [N] | type N TEXT | toggle N | pick N K | slide N VALUE | press NAME | point [NAME] | mouse B | hold KEY | release KEY | key KEY | move X Y | drag DX DY [B] | scroll V | resize W H | frames N | wait S | quit");
 				continue;
 			}
 			Step();
@@ -78,6 +78,7 @@ public static class Program
 		case "scroll": Input.mouseScrollDelta = new Vector2(0, float.Parse(a[0], inv)); break;
 		case "resize": Screen.SetResolution(int.Parse(a[0]), int.Parse(a[1]), false); break;
 		case "frames": for (int i = 2; i < int.Parse(a[0]); i++) Engine.Frame(); break;
+		case "wait": System.Threading.Thread.Sleep((int)(float.Parse(a[0], inv) * 1000)); break;
 		case "quit": Engine.quit = true; return true;
 		default: return false;
 		}
@@ -100,7 +101,6 @@ public static class Program
 	{
 		Engine.Frame();
 		for (int i = 0; i < 500 && WWW.pending > 0; i++) System.Threading.Thread.Sleep(10);
-		System.Threading.Thread.Sleep(Scenes.waitForWeb);
 		Engine.Frame();
 		Console.WriteLine("=== " + Application.loadedLevelName + " frame " + Time.frameCount + " ===");
 		foreach (string s in GUI.drawn) Console.WriteLine("  " + s);

@@ -5,8 +5,6 @@ using UnityEngine;
 public static class Scenes
 {
 	public static string mapFolder;
-	// Milliseconds to wait each step for answers that come on other threads.
-	public static int waitForWeb = 0;
 
 	public static void Register()
 	{
