@@ -118,5 +118,19 @@ public class GameSpace : MonoBehaviour {
 		if (worldEditorDir != null && commandCenter != null) {
 			editMapGUI.OnGUI(commandCenter.terraformCommandCenter.selectedUnits);
 		}
+		foreach (UnitManager unit in units) {
+			foreach (CrplCore core in unit.GetCrplCores()) {
+				if (core.showTraceLog) {
+					traceCore = core;
+					GUIUtils.MyWindow(new Rect(0, 0, 400, 300), DoTraceWindow, "Trace: " + core.scriptName, skin.GetStyle("MyWindow"));
+				}
+			}
+		}
+	}
+
+	CrplCore traceCore;
+
+	void DoTraceWindow(int windowID) {
+		GUILayout.TextArea(traceCore.GetTraceLog());
 	}
 }

@@ -39,6 +39,14 @@ public class UnitManager : MonoBehaviour {
 		crplCores.Clear();
 	}
 
+	// Destroys the unit; its scripts run their :destroyed function first.
+	public void DestroyUnit() {
+		foreach (CrplCore core in crplCores.ToArray()) {
+			core.GameUpdate(true);
+		}
+		Destroy(gameObject);
+	}
+
 	public List<CrplCore> GetCrplCores() {
 		return crplCores;
 	}
