@@ -60,6 +60,10 @@ public class GameSpace : MonoBehaviour {
 		fields = new int[mapWidth * mapHeight];
 	}
 
+	void Start() {
+		BuildHandlers.UpdateBuildLabels();
+	}
+
 	public static string GetWorldEditorDir() {
 		if (instance == null || !instance) {
 			return null;

@@ -7,6 +7,8 @@ public class TerraformCommandCenter : MonoBehaviour {
 
 	public EDIT_MODE editMode = EDIT_MODE.TERRAIN;
 	public List<UnitManager> selectedUnits = new List<UnitManager>();
+	// A unit that replaces the selection: the windows first see the old selection cleared.
+	private UnitManager pendingSelection;
 
 	public void ClearSelectedUnits() {
 		selectedUnits.Clear();
@@ -14,6 +16,10 @@ public class TerraformCommandCenter : MonoBehaviour {
 
 	// In UNIT mode a click on a unit selects it; with shift held it joins the selection.
 	void Update() {
+		if (pendingSelection != null) {
+			selectedUnits.Add(pendingSelection);
+			pendingSelection = null;
+		}
 		if (editMode != EDIT_MODE.UNIT || !Input.GetMouseButtonDown(0) || UICamera.hoveredObject != null) {
 			return;
 		}
@@ -21,11 +27,13 @@ public class TerraformCommandCenter : MonoBehaviour {
 		foreach (RaycastHit h in hits) {
 			UnitManager unit = h.collider.GetComponent<UnitManager>();
 			if (unit != null) {
-				if (!Input.GetKey(KeyCode.LeftShift)) {
-					selectedUnits = new List<UnitManager>();
-				}
-				if (!selectedUnits.Contains(unit)) {
-					selectedUnits.Add(unit);
+				if (Input.GetKey(KeyCode.LeftShift) || selectedUnits.Count == 0) {
+					if (!selectedUnits.Contains(unit)) {
+						selectedUnits.Add(unit);
+					}
+				} else if (selectedUnits.Count > 1 || selectedUnits[0] != unit) {
+					ClearSelectedUnits();
+					pendingSelection = unit;
 				}
 				return;
 			}

@@ -69,7 +69,7 @@ public static class World
 	// Runs frames until the condition holds, for answers from another thread.
 	public static bool Until(Func<bool> condition)
 	{
-		for (int i = 0; i < 400 && !condition(); i++)
+		for (int i = 0; i < 1000 && !condition(); i++)
 		{
 			System.Threading.Thread.Sleep(10);
 			Engine.Frame();

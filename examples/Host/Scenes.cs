@@ -110,6 +110,7 @@ public static class Scenes
 		Add<MessageDialogGUIHandlers>("NextButton", dialog.transform);
 		Add<MessageDialogGUIHandlers>("PrevButton", dialog.transform);
 		Add<MessageDialogGUIHandlers>("SkipButton", dialog.transform);
+		dialog.gameObject.SetActive(false);
 		Transform panel = Make("TerraFormPanelAnchor", ui, true).transform;
 		Add<CustomImagesHandlers>("CustomImagesButton", panel);
 		foreach (string button in new string[] { "TerrainButton", "UnitButton", "UnitSettingsButton", "TechSettingsButton", "ScriptsButton", "CustomCharactersButton", "CustomSoundsButton", "ConversationButton" })
