@@ -82,7 +82,8 @@ public class ResultsTests : System.IDisposable
 		World.Click("Submit Score");
 		Assert.Equal(0, ResultsManager.instance.scoreSubmittedState);
 		Submit("Alice", "TheGroupNameIsMuchTooLongToKeepWhole");
-		Assert.True(World.Shows("Submitting Score..."));
+		// The answer may already be in when the next frame draws.
+		Assert.True(World.Shows("Submitting Score...") || ResultsManager.instance.scoreSubmittedState == 2);
 		Assert.True(World.Until(delegate { return World.Shows("SCORE SUBMITTED!") && World.Shows("label \"Alice\""); }));
 		GameSettings.Read();
 		Assert.Equal("Alice", GameSettings.userName);

@@ -259,8 +259,12 @@ namespace UnityEngine
 			GUI.BeginFrame();
 			Each("OnGUI");
 			GUI.EndFrame();
-			foreach (Object o in toDestroy.ToArray()) Remove(o);
-			toDestroy.Clear();
+			while (toDestroy.Count > 0)
+			{
+				Object o = toDestroy[0];
+				toDestroy.RemoveAt(0);
+				Remove(o);
+			}
 			Input.EndFrame();
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
