@@ -36,11 +36,46 @@ public class GameSpace : MonoBehaviour {
 	public Stack<CrplCore> corePool = new Stack<CrplCore>();
 	public int DEBUGCOUNT = 0;
 
-	// The units on the map, in the order they were placed.
+	// The units on the map, in the order they were placed, and the id the next one gets.
 	public List<UnitManager> units = new List<UnitManager>();
+	public int nextUID = 1;
 	// Per cell: how many unit footprints and fields cover it.
 	public int[] footprints;
 	public int[] fields;
+
+	// The map, per cell (x across, y down). Creeper is in units of creeper (negative: anti-creeper);
+	// digitalis in millionths.
+	public int[] terrain;
+	public int[] terrainOverride;
+	public int[] voids;
+	public int[] walls;
+	public int[] digitalis;
+	public int[] digitalisGrowth;
+	public int[] pinField;
+	public float[] creeper;
+	public float[] fieldX;
+	public float[] fieldY;
+
+	// What the game's simulation and effects are fed: creeper settings by the statement that set
+	// them, creeper colours, and the effects asked for, in order.
+	public Dictionary<string, float> creeperSettings = new Dictionary<string, float>();
+	public int[] creeperColors = { 0, 0, 255, 0, 255, 255 };
+	public List<string> effects = new List<string>();
+
+	public int gameTimeFrames = 0;
+	public int score = 0;
+	public int additionalScore = 0;
+	public int currentBuildTab = 0;
+	public bool missionFailed = false;
+	public bool systemInhibited = false;
+	public int screenMode = 0;
+	public bool normalKeyInput = true;
+	public bool normalMouse = true;
+	public bool alternateControlMode = false;
+	// A message a script shows on the screen, and whether the player dismissed it.
+	public string message;
+	public bool messageDismissible = false;
+	public bool messageDismissed = false;
 
 	public static void Prep(LOAD_TYPE type, string file, string missionGUID, string missionTitle, string dmdCode, string worldEditorDir) {
 		loadType = type;
@@ -56,8 +91,74 @@ public class GameSpace : MonoBehaviour {
 		if (worldEditorDir == null && loadType == LOAD_TYPE.EDITGAME) {
 			worldEditorDir = loadWorldEditorDir;
 		}
-		footprints = new int[mapWidth * mapHeight];
-		fields = new int[mapWidth * mapHeight];
+		int cells = mapWidth * mapHeight;
+		footprints = new int[cells];
+		fields = new int[cells];
+		terrain = new int[cells];
+		terrainOverride = new int[cells];
+		voids = new int[cells];
+		walls = new int[cells];
+		digitalis = new int[cells];
+		digitalisGrowth = new int[cells];
+		pinField = new int[cells];
+		creeper = new float[cells];
+		fieldX = new float[cells];
+		fieldY = new float[cells];
+		for (int i = 0; i < cells; i++) {
+			terrainOverride[i] = -1;
+		}
+	}
+
+	// The index of a cell, or -1 off the map.
+	public int Cell(int x, int y) {
+		return InMap(x, y) ? x + y * mapWidth : -1;
+	}
+
+	// A cell's world position: the cell's centre, y up.
+	public Vector3 CellToPixel(float x, float y) {
+		return new Vector3(x * CELL_SIZE + CELL_SIZE / 2f, (mapHeight - 1 - y) * CELL_SIZE + CELL_SIZE / 2f, 0);
+	}
+
+	public int PixelToCellX(float px) {
+		return Mathf.FloorToInt(px / CELL_SIZE);
+	}
+
+	public int PixelToCellY(float py) {
+		return mapHeight - 1 - Mathf.FloorToInt(py / CELL_SIZE);
+	}
+
+	// Places a unit of a kind (a CrplCore.UNITS name) on a cell, with the manager of its kind.
+	public UnitManager CreateUnit(string kind, int x, int y) {
+		GameObject go = new GameObject(kind);
+		go.AddComponent<BoxCollider>();
+		Type manager = typeof(UnitManager);
+		if (kind == "CRPLTower") {
+			manager = typeof(CRPLTowerManager);
+		} else if (kind == "Emitter" || kind == "AntiEmitter" || kind == "Inhibitor") {
+			go.AddComponent<ProducerManager>();
+			if (kind == "AntiEmitter") {
+				go.GetComponent<ProducerManager>().productionBaseAmt = -go.GetComponent<ProducerManager>().productionBaseAmt;
+			}
+			manager = kind == "Inhibitor" ? typeof(InhibitorManager) : typeof(EmitterManager);
+		} else if (kind == "RunnerNest" || kind == "SporeTower" || kind == "AETower" || kind == "ShieldKey" || kind == "TechArtifact" || kind == "MessageArtifact" || kind == "ResourcePack" || kind == "ProspectorArtifact" || kind == "Totem") {
+			manager = Type.GetType(kind + "Manager");
+		}
+		UnitManager unit = (UnitManager)go.AddComponent(manager);
+		unit.SetCell(x, y);
+		return unit;
+	}
+
+	public UnitManager GetUnit(int uid) {
+		foreach (UnitManager u in units) {
+			if (u.uid == uid && !u.isDestroyed) {
+				return u;
+			}
+		}
+		return null;
+	}
+
+	public int GetScore() {
+		return score + additionalScore;
 	}
 
 	void Start() {
@@ -101,6 +202,9 @@ public class GameSpace : MonoBehaviour {
 
 	// Every unit's scripts run each frame: awake before the first, gameloaded once after it.
 	void Update() {
+		if (!paused) {
+			gameTimeFrames++;
+		}
 		foreach (UnitManager unit in units.ToArray()) {
 			foreach (CrplCore core in unit.GetCrplCores().ToArray()) {
 				core.PreGameUpdate();
@@ -122,6 +226,9 @@ public class GameSpace : MonoBehaviour {
 		if (worldEditorDir != null && commandCenter != null) {
 			editMapGUI.OnGUI(commandCenter.terraformCommandCenter.selectedUnits);
 		}
+		if (message != null && !messageDismissed) {
+			GUIUtils.MyWindow(new Rect(Screen.width / 2 - 200, 40, 400, 100), DoMessageWindow, string.Empty, skin.GetStyle("MyWindow"));
+		}
 		foreach (UnitManager unit in units) {
 			foreach (CrplCore core in unit.GetCrplCores()) {
 				if (core.showTraceLog) {
@@ -133,6 +240,13 @@ public class GameSpace : MonoBehaviour {
 	}
 
 	CrplCore traceCore;
+
+	void DoMessageWindow(int windowID) {
+		GUILayout.Label(message);
+		if (messageDismissible && GUILayout.Button("Dismiss")) {
+			messageDismissed = true;
+		}
+	}
 
 	void DoTraceWindow(int windowID) {
 		GUILayout.TextArea(traceCore.GetTraceLog());

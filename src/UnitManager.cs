@@ -3,6 +3,8 @@ using UnityEngine;
 
 // A unit on the map: its cell, its footprint, its network and ammo settings, and its scripts.
 public class UnitManager : MonoBehaviour {
+	// The unit's id on the map; 0 is no unit.
+	public int uid;
 	public int gameSpaceX;
 	public int gameSpaceY;
 	public int unitGameSpaceWidth = 3;
@@ -18,14 +20,62 @@ public class UnitManager : MonoBehaviour {
 	public int MAX_AMMO = 0;
 	public int MAX_AMMOAC = 0;
 	public int ammo = 0;
+	public int ammoAC = 0;
+	public float health = 10f;
+	public float maxHealth = 10f;
+	public float healRate = 0f;
+	public bool isBuilding = false;
+	public int buildCost = 0;
+	public bool isDestroyed = false;
+	public bool isLanded = true;
+	public bool destroyOnDamage = false;
+	public int nullifierDamageAmt = 0;
+	public bool sniperIgnoreLOS = false;
+	public bool thorTarget = false;
+	public bool showHealthBar = true;
+	public bool showAmmoBar = false;
+	public bool showAmmoACBar = false;
+	public float targetOffsetX = 0f;
+	public float targetOffsetY = 0f;
 
 	private List<CrplCore> crplCores = new List<CrplCore>();
 	private bool footprintDeployed = false;
 
 	protected virtual void Awake() {
 		if (GameSpace.instance != null) {
+			uid = GameSpace.instance.nextUID++;
 			GameSpace.instance.units.Add(this);
 		}
+	}
+
+	void Start() {
+		if (GameSpace.instance != null) {
+			transform.position = GameSpace.instance.CellToPixel(gameSpaceX, gameSpaceY);
+			if (createFootprint && isLanded) {
+				DeployFootprint();
+			}
+		}
+	}
+
+	// Moves the unit to a cell, its footprint with it.
+	public void SetCell(int x, int y) {
+		bool deployed = footprintDeployed;
+		UndeployFootprint();
+		gameSpaceX = x;
+		gameSpaceY = y;
+		if (GameSpace.instance != null) {
+			transform.position = GameSpace.instance.CellToPixel(x, y);
+		}
+		if (deployed) {
+			DeployFootprint();
+		}
+	}
+
+	// The creeper's side: what the player fights.
+	public bool IsEnemy() {
+		string kind = gameObject.name;
+		return this is SporeTowerManager || this is RunnerNestManager || this is AETowerManager || this is InhibitorManager
+			|| kind == "Emitter" || kind == "Runner" || kind == "Spore";
 	}
 
 	protected virtual void OnDestroy() {
@@ -39,10 +89,21 @@ public class UnitManager : MonoBehaviour {
 		crplCores.Clear();
 	}
 
-	// Destroys the unit; its scripts run their :destroyed function first.
-	public void DestroyUnit() {
+	// Destroys the unit once; its scripts run their :destroyed function first. The destroy mode is
+	// the effect shown: -1 the unit's own, 0 none, 1 flash, 2 explosion with sound, 3 explosion.
+	public void DestroyUnit(int destroyMode) {
+		if (isDestroyed) {
+			return;
+		}
+		isDestroyed = true;
 		foreach (CrplCore core in crplCores.ToArray()) {
 			core.GameUpdate(true);
+		}
+		if (destroyMode > 0 && GameSpace.instance != null) {
+			GameSpace.instance.effects.Add("destroy " + gameObject.name + " " + destroyMode);
+		}
+		if (destroyMode == 2) {
+			AudioController.Play("explosion");
 		}
 		Destroy(gameObject);
 	}

@@ -59,7 +59,7 @@ public class CrplTests
 		Assert.Equal(new string[] { "p", "p" }, Trace(other));
 		GameSpace.instance.paused = false;
 		core.traceQueue.Clear();
-		World.Find("CRPLTower").GetComponent<UnitManager>().DestroyUnit();
+		World.Find("CRPLTower").GetComponent<UnitManager>().DestroyUnit(0);
 		Assert.Equal(new string[] { "gone" }, Trace(core));
 	}
 

@@ -120,17 +120,7 @@ public static class Scenes
 		foreach (string unitName in UnitSettings.UNIT_NAMES) Label(unitName + "BuildLabel", ui);
 
 		string[] kinds = { "CRPLTower", "Emitter", "AntiEmitter", "RunnerNest", "SporeTower", "AETower", "ShieldKey", "Inhibitor", "TechArtifact", "MessageArtifact", "ResourcePack", "ProspectorArtifact", "Totem", "Collector" };
-		System.Type[] managers = { typeof(CRPLTowerManager), typeof(EmitterManager), typeof(EmitterManager), typeof(RunnerNestManager), typeof(SporeTowerManager), typeof(AETowerManager), typeof(ShieldKeyManager), typeof(InhibitorManager), typeof(TechArtifactManager), typeof(MessageArtifactManager), typeof(ResourcePackManager), typeof(ProspectorArtifactManager), typeof(TotemManager), typeof(UnitManager) };
-		for (int i = 0; i < kinds.Length; i++)
-		{
-			GameObject unit = Make(kinds[i], null, true);
-			unit.AddComponent<BoxCollider>();
-			if (kinds[i] == "Emitter" || kinds[i] == "AntiEmitter" || kinds[i] == "Inhibitor") unit.AddComponent<ProducerManager>();
-			if (kinds[i] == "AntiEmitter") unit.GetComponent<ProducerManager>().productionBaseAmt = -1000000;
-			UnitManager um = (UnitManager)unit.AddComponent(managers[i]);
-			um.gameSpaceX = 4 + (i % 7) * 8;
-			um.gameSpaceY = 4 + (i / 7) * 8;
-		}
+		for (int i = 0; i < kinds.Length; i++) gs.CreateUnit(kinds[i], 4 + (i % 7) * 8, 4 + (i / 7) * 8);
 	}
 
 	public static void Space()
