@@ -18,6 +18,18 @@ public class CRPLTowerManager : UnitManager {
 	// -1 default, 0 none, 1 flash, 2 explosion with sound, 3 explosion.
 	public int destroyMode = -1;
 
+	// The text shown when the mouse is over the unit, and the text shown on it.
+	public string popupText = string.Empty;
+	public float popupTextX = 0f;
+	public float popupTextY = 0f;
+	public bool popupTextAlwaysVisible = false;
+	public Color textColor = Color.white;
+	public int textSize = 12;
+	public float textX = 0f;
+	public float textY = 0f;
+	public string textAnchor = "MiddleCenter";
+	private UILabel textLabel;
+
 	// Images by slot name; the main image is the slot "main".
 	private Dictionary<string, ImageData> images = new Dictionary<string, ImageData>();
 	private GameObject editHandle;
@@ -70,6 +82,15 @@ public class CRPLTowerManager : UnitManager {
 				images.Remove(key);
 			}
 		}
+	}
+
+	public void SetText(string text) {
+		if (textLabel == null) {
+			GameObject go = new GameObject("Text");
+			go.transform.parent = transform;
+			textLabel = go.AddComponent<UILabel>();
+		}
+		textLabel.text = text;
 	}
 
 	public void Redeploy() {

@@ -57,13 +57,14 @@ public class UnitManager : MonoBehaviour {
 		}
 	}
 
-	// Moves the unit to a cell, its footprint with it.
-	public void SetCell(int x, int y) {
+	// Moves the unit to a cell, its footprint with it; the transform to the cell's centre unless
+	// the unit is on its way between cells.
+	public void SetCell(int x, int y, bool moveTransform = true) {
 		bool deployed = footprintDeployed;
 		UndeployFootprint();
 		gameSpaceX = x;
 		gameSpaceY = y;
-		if (GameSpace.instance != null) {
+		if (GameSpace.instance != null && moveTransform) {
 			transform.position = GameSpace.instance.CellToPixel(x, y);
 		}
 		if (deployed) {
