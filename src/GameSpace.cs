@@ -4,7 +4,7 @@ using UnityEngine;
 
 // The game being played or edited: the map, the units on it and the scripts they run.
 public class GameSpace : MonoBehaviour {
-	public enum LOAD_TYPE { NEWGAME, LOADGAME, LOADFILEGAME, EDITGAME }
+	public enum LOAD_TYPE { LOADFILEGAME }
 
 	// The last GameSpace, kept even once destroyed: CrplCore's finalizer reads it.
 	public static GameSpace instance;
@@ -13,10 +13,6 @@ public class GameSpace : MonoBehaviour {
 	// What the Game level is to load, kept by Prep.
 	public static LOAD_TYPE loadType;
 	public static string loadFile;
-	public static string loadMissionGUID;
-	public static string loadMissionTitle;
-	public static string loadDmdCode;
-	public static string loadWorldEditorDir;
 
 	// The width and height of a cell in world units.
 	public const int CELL_SIZE = 8;
@@ -77,20 +73,15 @@ public class GameSpace : MonoBehaviour {
 	public bool messageDismissible = false;
 	public bool messageDismissed = false;
 
+	// The mission's GUID, title, DMD code and editor folder name a mission of a sector; a loaded
+	// file holds its own.
 	public static void Prep(LOAD_TYPE type, string file, string missionGUID, string missionTitle, string dmdCode, string worldEditorDir) {
 		loadType = type;
 		loadFile = file;
-		loadMissionGUID = missionGUID;
-		loadMissionTitle = missionTitle;
-		loadDmdCode = dmdCode;
-		loadWorldEditorDir = worldEditorDir;
 	}
 
 	void Awake() {
 		instance = this;
-		if (worldEditorDir == null && loadType == LOAD_TYPE.EDITGAME) {
-			worldEditorDir = loadWorldEditorDir;
-		}
 		int cells = mapWidth * mapHeight;
 		footprints = new int[cells];
 		fields = new int[cells];

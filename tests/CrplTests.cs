@@ -100,6 +100,20 @@ public class CrplTests
 	}
 
 	[Fact]
+	public void MessageDialogAnswersAndTraceLogWindow()
+	{
+		CrplCore core = Run("once \"Continue?\" \"Yes\" \"No\" showmessagedialog showtracelog endonce ismessagedialogshowing trace", 1);
+		World.Frames(1);
+		Assert.True(World.Shows("label \"Continue?\""));
+		Assert.True(World.Shows("button#0 [Yes]") && World.Shows("[No]"));
+		Assert.True(World.Shows("window \"Trace: test.crpl\""));
+		World.Click("Yes");
+		Assert.False(World.Shows("label \"Continue?\""));
+		Assert.Equal(new string[] { "1", "1", "1", "0" }, Trace(core));
+		Assert.True(World.Shows("area#0 \"1\n1\n1\n0"));
+	}
+
+	[Fact]
 	public void PooledCoresComeBackResetAndTraceKeepsTheLastLines()
 	{
 		CrplCore core = Run("0 600 0 do i trace loop", 1);

@@ -53,7 +53,7 @@ namespace UnityEngine
 		// Runs a builder with Awake held back until the scene is whole, as a scene asset loads.
 		public static void LoadScene(string level)
 		{
-			foreach (GameObject root in roots.ToArray()) if (!root.keepOnLoad) Remove(root);
+			foreach (GameObject root in roots.ToArray()) Remove(root);
 			coroutines.Clear();
 			Application.loadedLevelName = level;
 			Print("level: " + level);
@@ -301,8 +301,6 @@ namespace UnityEngine
 		public static float smoothDeltaTime = 1f / 30f;
 		public static float time;
 		public static int frameCount;
-		public static float timeScale = 1f;
-		public static float realtimeSinceStartup { get { return time; } }
 	}
 
 	public static class Application
@@ -325,8 +323,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Print("log: " + message); }
-		public static void LogWarning(object message) { Engine.Print("warning: " + message); }
-		public static void LogError(object message) { Engine.Print("error: " + message); }
 	}
 
 	public struct Resolution
@@ -389,7 +385,6 @@ namespace UnityEngine
 		public static bool GetKey(string k) { return GetKey(Parse(k)); }
 		public static bool GetKeyDown(string k) { return GetKeyDown(Parse(k)); }
 		public static bool GetKeyUp(string k) { return GetKeyUp(Parse(k)); }
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || buttonsDown[0] || buttonsDown[1] || buttonsDown[2]; } }
 
 		public static float GetAxis(string axis)
 		{

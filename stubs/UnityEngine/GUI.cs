@@ -48,7 +48,6 @@ namespace UnityEngine
 		public GUIStyle label { get { return GetStyle("label"); } }
 		public GUIStyle box { get { return GetStyle("box"); } }
 		public GUIStyle window { get { return GetStyle("window"); } }
-		public GUIStyle textField { get { return GetStyle("textfield"); } }
 		public GUIStyle toggle { get { return GetStyle("toggle"); } }
 
 		// Any name gives a plain style of that name.
@@ -65,7 +64,6 @@ namespace UnityEngine
 	{
 		public string text = string.Empty;
 		public Texture image;
-		public string tooltip = string.Empty;
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
 		public GUIContent(Texture image) { this.image = image; }
@@ -76,7 +74,6 @@ namespace UnityEngine
 	public static class GUIUtility
 	{
 		public static int hotControl;
-		public static int keyboardControl;
 	}
 
 	public static class GUI
@@ -86,7 +83,6 @@ namespace UnityEngine
 		public static GUISkin skin = new GUISkin();
 		public static Color contentColor = Color.white;
 		public static Color color = Color.white;
-		public static Color backgroundColor = Color.white;
 		public static bool enabled = true;
 
 		// The controls drawn in the last frame, as text.
@@ -185,7 +181,6 @@ namespace UnityEngine
 		}
 
 		public static Rect Window(int id, Rect rect, WindowFunction func, string title) { return Window(id, rect, func, title, skin.window); }
-		public static void DragWindow() { }
 		public static void Label(Rect r, string text) { Record("label \"" + text + "\""); }
 		public static void Label(Rect r, string text, GUIStyle style) { Label(r, text); }
 		public static bool Button(Rect r, string text) { return DoButton(text); }
@@ -198,7 +193,6 @@ namespace UnityEngine
 		public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
 		public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
 		public static GUILayoutOption ExpandWidth(bool e) { return new GUILayoutOption(); }
-		public static GUILayoutOption MinWidth(float w) { return new GUILayoutOption(); }
 
 		public static void Label(string text, params GUILayoutOption[] o) { GUI.Record("label \"" + text + "\""); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] o) { Label(text); }

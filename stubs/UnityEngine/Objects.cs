@@ -27,8 +27,6 @@ namespace UnityEngine
 			return o;
 		}
 		public static void Destroy(Object o) { Engine.Destroy(o); }
-		public static void DestroyImmediate(Object o) { Engine.Destroy(o); }
-		public static void DontDestroyOnLoad(Object o) { GameObject go = o as GameObject; if (go == null && o is Component) go = ((Component)o).gameObject; if (go != null) go.keepOnLoad = true; }
 
 		public static T[] FindObjectsOfType<T>() where T : Component
 		{
@@ -52,7 +50,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 		internal bool activeSelf = true;
-		internal bool keepOnLoad;
 		internal List<Component> components = new List<Component>();
 		public Transform transform;
 
@@ -187,7 +184,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -197,11 +193,6 @@ namespace UnityEngine
 			Engine.coroutines.Add(co);
 			Engine.Step(co);
 			return co;
-		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine co in Engine.coroutines) if (co.owner == this) co.done = true;
 		}
 	}
 
@@ -281,9 +272,7 @@ namespace UnityEngine
 	{
 		public float orthographicSize = 5f;
 		public bool orthographic = true;
-		public float near = 0.3f;
 		public float far = 1000f;
-		public float farClipPlane { get { return far; } set { far = value; } }
 
 		public static Camera main
 		{
