@@ -178,6 +178,11 @@ public partial class CrplCore {
 
         preProcessed = false;
         gameLoadedProcessed = false;
+
+        operateWhilePaused = false;
+        showTraceLog = false;
+        towerFieldRadius = -1;
+        indicatorArrow = null;
     }
 
     ~CrplCore() {

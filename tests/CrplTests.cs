@@ -123,10 +123,12 @@ public class CrplTests
 		Assert.Equal("x", core.GetVar("v").GetString());
 		Assert.Equal(CrplCore.Data.TYPE.NULL, core.GetVar("none").GetType());
 		UnitManager tower = World.Find("CRPLTower").GetComponent<UnitManager>();
+		core.operateWhilePaused = true;
 		Assert.True(tower.RemoveCrplCore(0));
 		Assert.False(tower.RemoveCrplCore(0));
 		Assert.Same(core, CrplCore.GetCoreFromPool(tower, null));
 		Assert.Null(core.scriptName);
+		Assert.False(core.operateWhilePaused);
 		Assert.Empty(core.traceQueue);
 		Assert.Equal(CrplCore.Data.TYPE.NULL, core.GetVar("v").GetType());
 	}
