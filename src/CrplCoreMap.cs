@@ -170,6 +170,12 @@ public partial class CrplCore {
 		return cells;
 	}
 
+	// Pops a cell ( x y ): its index, or -1 off the map.
+	int GetCellFromStack() {
+		int y = GetIntFromStack();
+		return Game().Cell(GetIntFromStack(), y);
+	}
+
 	MessageDialogManager Conversation() {
 		GameObject go = UberFind.Find("UI Root (2D)", "MessageDialog");
 		return go != null ? go.GetComponent<MessageDialogManager>() : null;
@@ -240,8 +246,7 @@ public partial class CrplCore {
 		case STATEMENT.GETDIGITALISRAW:
 		case STATEMENT.GETDIGITALISGROWTH:
 		case STATEMENT.GETPINFIELDCELL: {
-			int y = GetIntFromStack();
-			int cell = g.Cell(GetIntFromStack(), y);
+			int cell = GetCellFromStack();
 			stack.Push(new Data(cell < 0 ? 0 : CellArray(s)[cell]));
 			break;
 		}
@@ -253,23 +258,20 @@ public partial class CrplCore {
 		case STATEMENT.SETDIGITALISGROWTH:
 		case STATEMENT.SETPINFIELDCELL: {
 			Data v = GetDataFromStack();
-			int y = GetIntFromStack();
-			int cell = g.Cell(GetIntFromStack(), y);
+			int cell = GetCellFromStack();
 			if (cell >= 0) {
 				CellArray(s)[cell] = v.GetInt();
 			}
 			break;
 		}
 		case STATEMENT.GETDIGITALIS: {
-			int y = GetIntFromStack();
-			int cell = g.Cell(GetIntFromStack(), y);
+			int cell = GetCellFromStack();
 			stack.Push(new Data(cell < 0 ? 0f : g.digitalis[cell] / 1000000f));
 			break;
 		}
 		case STATEMENT.SETDIGITALIS: {
 			float v = GetFloatFromStack();
-			int y = GetIntFromStack();
-			int cell = g.Cell(GetIntFromStack(), y);
+			int cell = GetCellFromStack();
 			if (cell >= 0) {
 				g.digitalis[cell] = (int)(v * 1000000f);
 			}
@@ -300,16 +302,14 @@ public partial class CrplCore {
 		case STATEMENT.SETCREEPERNOLOWER:
 		case STATEMENT.ADDCREEPER: {
 			float v = GetFloatFromStack();
-			int y = GetIntFromStack();
-			int cell = g.Cell(GetIntFromStack(), y);
+			int cell = GetCellFromStack();
 			if (cell >= 0) {
 				g.creeper[cell] = s == STATEMENT.ADDCREEPER ? g.creeper[cell] + v : (s == STATEMENT.SETCREEPER ? v : Mathf.Max(g.creeper[cell], v));
 			}
 			break;
 		}
 		case STATEMENT.GETCREEPER: {
-			int y = GetIntFromStack();
-			int cell = g.Cell(GetIntFromStack(), y);
+			int cell = GetCellFromStack();
 			stack.Push(new Data(cell < 0 ? 0f : g.creeper[cell]));
 			break;
 		}
@@ -395,8 +395,7 @@ public partial class CrplCore {
 		case STATEMENT.SETFIELDCELL: {
 			float fy = GetFloatFromStack();
 			float fx = GetFloatFromStack();
-			int y = GetIntFromStack();
-			int cell = g.Cell(GetIntFromStack(), y);
+			int cell = GetCellFromStack();
 			if (cell >= 0) {
 				g.fieldX[cell] = fx;
 				g.fieldY[cell] = fy;
@@ -404,8 +403,7 @@ public partial class CrplCore {
 			break;
 		}
 		case STATEMENT.GETFIELDCELL: {
-			int y = GetIntFromStack();
-			int cell = g.Cell(GetIntFromStack(), y);
+			int cell = GetCellFromStack();
 			stack.Push(new Data(cell < 0 ? 0f : g.fieldX[cell]));
 			stack.Push(new Data(cell < 0 ? 0f : g.fieldY[cell]));
 			break;

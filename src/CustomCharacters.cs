@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 // The map's eight custom characters of the conversation: an image and a name each.
@@ -26,13 +25,7 @@ public class CustomCharacters {
 	}
 
 	public void LoadCharacterImage(int i, string fileName) {
-		Texture2D t = new Texture2D(2, 2);
-		if (t.LoadImage(File.ReadAllBytes(fileName))) {
-			t.name = Path.GetFileName(fileName);
-			images[i] = t;
-		} else {
-			Debug.Log("Not a PNG image: " + fileName);
-		}
+		images[i] = CustomImages.LoadPNG(fileName, images[i]);
 	}
 
 	public void RemoveCharacterImage(int i) {

@@ -54,13 +54,18 @@ public class CustomImages {
 
 	// Loads a PNG into a slot; a file that is no PNG leaves the slot as it was.
 	public void LoadUnitImage(int i, string fileName) {
+		unitImages[i] = LoadPNG(fileName, unitImages[i]);
+	}
+
+	// The image of a PNG file, or the old one when the file is no PNG.
+	public static Texture2D LoadPNG(string fileName, Texture2D old) {
 		Texture2D t = new Texture2D(2, 2);
-		if (t.LoadImage(File.ReadAllBytes(fileName))) {
-			t.name = Path.GetFileName(fileName);
-			unitImages[i] = t;
-		} else {
+		if (!t.LoadImage(File.ReadAllBytes(fileName))) {
 			Debug.Log("Not a PNG image: " + fileName);
+			return old;
 		}
+		t.name = Path.GetFileName(fileName);
+		return t;
 	}
 
 	public void RemoveUnitImage(int i) {
