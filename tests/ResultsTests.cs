@@ -101,12 +101,15 @@ public class ResultsTests : System.IDisposable
 		int port = FreePort();
 		refuser.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		refuser.Start();
+		string posted = null;
 		System.AsyncCallback answer = null;
 		answer = delegate(System.IAsyncResult ar)
 		{
 			HttpListenerContext c;
 			try { c = refuser.EndGetContext(ar); refuser.BeginGetContext(answer, null); }
 			catch (System.Exception) { return; }
+			string body = new System.IO.StreamReader(c.Request.InputStream).ReadToEnd();
+			if (c.Request.Url.AbsolutePath == "/submitScore.php") posted = body;
 			byte[] b = Encoding.ASCII.GetBytes("3 Scores are closed");
 			c.Response.OutputStream.Write(b, 0, b.Length);
 			c.Response.Close();
@@ -119,6 +122,16 @@ public class ResultsTests : System.IDisposable
 		Assert.True(World.Until(delegate { return World.Shows("Scores are closed"); }));
 		Assert.True(World.Shows("[Submit Score]"));
 		refuser.Close();
+
+		// The posted text: 13 lines and their MD5, ciphered with the game's key, as hex.
+		string hex = System.Uri.UnescapeDataString(posted.Substring("scoredata=".Length));
+		byte[] bytes = new byte[hex.Length / 2];
+		for (int i = 0; i < bytes.Length; i++) bytes[i] = System.Convert.ToByte(hex.Substring(i * 2, 2), 16);
+		string text = Encoding.UTF8.GetString(RC4.Cipher("RC4_KEY_PLACEHOLDER", bytes));
+		string[] lines = text.Split('\n');
+		Assert.Equal(14, lines.Length);
+		Assert.Equal(new string[] { "1", GUID, "TEST", "1.79", string.Empty, "Bob", string.Empty, "1500", "4500", "3" }, new System.ArraySegment<string>(lines, 0, 10));
+		Assert.Equal(MD5.Hash(Encoding.UTF8.GetBytes(text.Substring(0, text.LastIndexOf('\n') + 1))), lines[13]);
 		GameSettings.scoreServer = "http://127.0.0.1:1/";
 		GameSettings.Write();
 		World.Load("Results");
@@ -190,15 +203,10 @@ public class ResultsTests : System.IDisposable
 	}
 
 	[Fact]
-	public void SubmissionTextHashAndCipher()
+	public void HashAndCipherKnownValues()
 	{
 		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5.Hash(Encoding.UTF8.GetBytes("abc")));
 		Assert.Equal("bbf316e8d940af0ad3", RC4.GetHexFromBytes(RC4.Cipher("Key", "Plaintext")));
 		Assert.Equal("Plaintext", Encoding.UTF8.GetString(RC4.Cipher("Key", RC4.Cipher("Key", "Plaintext"))));
-		string lines = "1\nm\nT\n1.79\n\nu\ng\n10\n20\n1\n5\n\n\n";
-		string hex = RC4.GetHexFromBytes(RC4.Cipher("RC4_KEY_PLACEHOLDER", lines + MD5.Hash(Encoding.UTF8.GetBytes(lines))));
-		Assert.Equal("1", server.Submit(hex));
-		Assert.StartsWith("3", server.Submit(hex.Substring(0, hex.Length - 2) + "00"));
-		Assert.StartsWith("3", server.Submit(RC4.GetHexFromBytes(RC4.Cipher("RC4_KEY_PLACEHOLDER", "1\nm\n" + MD5.Hash(Encoding.UTF8.GetBytes("1\nm\n"))))));
 	}
 }
