@@ -4,8 +4,6 @@ public class AETowerManager : UnitManager {
 
 	// Sets its field on the map, or takes it off.
 	public void DeployField(bool deploy) {
-		if (GameSpace.instance != null) {
-			GameSpace.instance.MarkCells(GameSpace.instance.fields, gameSpaceX - RANGE, gameSpaceY - RANGE, RANGE * 2 + 1, RANGE * 2 + 1, deploy ? 1 : -1);
-		}
+		GameSpace.instance.MarkCells(GameSpace.instance.fields, gameSpaceX - RANGE, gameSpaceY - RANGE, RANGE * 2 + 1, RANGE * 2 + 1, deploy ? 1 : -1);
 	}
 }

@@ -14,7 +14,7 @@ public class CRPLInfoPanel : MonoBehaviour {
 	bool showing = false;
 
 	public static void ShowInfoMessage(string message, int id, string okTitle, string cancelTitle, InfoMessageCallback callback) {
-		if (instance == null || !instance) {
+		if (!instance) {
 			instance = new GameObject("CRPLInfoPanel").AddComponent<CRPLInfoPanel>();
 		}
 		instance.message = message;
@@ -44,8 +44,6 @@ public class CRPLInfoPanel : MonoBehaviour {
 
 	void Close(int result) {
 		showing = false;
-		if (callback != null) {
-			callback(id, result);
-		}
+		callback(id, result);
 	}
 }

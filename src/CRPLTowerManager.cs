@@ -67,11 +67,7 @@ public class CRPLTowerManager : UnitManager {
 			images[key] = data;
 		}
 		data.image = imageName == CustomImages.DEFAULT_IMAGE ? null : imageName;
-		CustomImageManager cim = data.go.GetComponent<CustomImageManager>();
-		cim.imageName = imageName;
-		if (GameSpace.instance != null) {
-			cim.texture = GameSpace.instance.customImages.GetImage(imageName);
-		}
+		data.go.GetComponent<CustomImageManager>().texture = GameSpace.instance.customImages.GetImage(imageName);
 	}
 
 	// Removes every image but the main one.
@@ -91,13 +87,6 @@ public class CRPLTowerManager : UnitManager {
 			textLabel = go.AddComponent<UILabel>();
 		}
 		textLabel.text = text;
-	}
-
-	public void Redeploy() {
-		UndeployFootprint();
-		if (createFootprint) {
-			DeployFootprint();
-		}
 	}
 
 	// The edit handle covers the unit's cells.

@@ -2,10 +2,4 @@ using UnityEngine;
 
 public class CommandCenter : MonoBehaviour {
 	public TerraformCommandCenter terraformCommandCenter;
-
-	void Awake() {
-		if (terraformCommandCenter == null) {
-			terraformCommandCenter = GetComponent<TerraformCommandCenter>();
-		}
-	}
 }

@@ -59,7 +59,7 @@ public class GameSpace : MonoBehaviour {
 	public List<string> effects = new List<string>();
 
 	public int gameTimeFrames = 0;
-	public int score = 0;
+	// The game's own scoring is not in this code: the score is what scripts add to it.
 	public int additionalScore = 0;
 	public int currentBuildTab = 0;
 	public bool missionFailed = false;
@@ -135,7 +135,8 @@ public class GameSpace : MonoBehaviour {
 			manager = Type.GetType(kind + "Manager");
 		}
 		UnitManager unit = (UnitManager)go.AddComponent(manager);
-		unit.SetCell(x, y);
+		unit.gameSpaceX = x;
+		unit.gameSpaceY = y;
 		return unit;
 	}
 
@@ -148,16 +149,12 @@ public class GameSpace : MonoBehaviour {
 		return null;
 	}
 
-	public int GetScore() {
-		return score + additionalScore;
-	}
-
 	void Start() {
 		BuildHandlers.UpdateBuildLabels();
 	}
 
 	public static string GetWorldEditorDir() {
-		if (instance == null || !instance) {
+		if (!instance) {
 			return null;
 		}
 		return instance.worldEditorDir;
@@ -191,25 +188,28 @@ public class GameSpace : MonoBehaviour {
 		}
 	}
 
+	// The scripts of every unit on the map.
+	List<CrplCore> Cores() {
+		List<CrplCore> cores = new List<CrplCore>();
+		foreach (UnitManager unit in units) {
+			cores.AddRange(unit.GetCrplCores());
+		}
+		return cores;
+	}
+
 	// Every unit's scripts run each frame: awake before the first, gameloaded once after it.
 	void Update() {
 		if (!paused) {
 			gameTimeFrames++;
 		}
-		foreach (UnitManager unit in units.ToArray()) {
-			foreach (CrplCore core in unit.GetCrplCores().ToArray()) {
-				core.PreGameUpdate();
-			}
+		foreach (CrplCore core in Cores()) {
+			core.PreGameUpdate();
 		}
-		foreach (UnitManager unit in units.ToArray()) {
-			foreach (CrplCore core in unit.GetCrplCores().ToArray()) {
-				core.GameLoadedGameUpdate();
-			}
+		foreach (CrplCore core in Cores()) {
+			core.GameLoadedGameUpdate();
 		}
-		foreach (UnitManager unit in units.ToArray()) {
-			foreach (CrplCore core in unit.GetCrplCores().ToArray()) {
-				core.GameUpdate(false, paused);
-			}
+		foreach (CrplCore core in Cores()) {
+			core.GameUpdate(false, paused);
 		}
 	}
 
@@ -220,12 +220,10 @@ public class GameSpace : MonoBehaviour {
 		if (message != null && !messageDismissed) {
 			GUIUtils.MyWindow(new Rect(Screen.width / 2 - 200, 40, 400, 100), DoMessageWindow, string.Empty, skin.GetStyle("MyWindow"));
 		}
-		foreach (UnitManager unit in units) {
-			foreach (CrplCore core in unit.GetCrplCores()) {
-				if (core.showTraceLog) {
-					traceCore = core;
-					GUIUtils.MyWindow(new Rect(0, 0, 400, 300), DoTraceWindow, "Trace: " + core.scriptName, skin.GetStyle("MyWindow"));
-				}
+		foreach (CrplCore core in Cores()) {
+			if (core.showTraceLog) {
+				traceCore = core;
+				GUIUtils.MyWindow(new Rect(0, 0, 400, 300), DoTraceWindow, "Trace: " + core.scriptName, skin.GetStyle("MyWindow"));
 			}
 		}
 	}

@@ -3,8 +3,6 @@ public class InhibitorManager : UnitManager {
 	public int RANGE = 10;
 
 	public void DeployField(bool deploy) {
-		if (GameSpace.instance != null) {
-			GameSpace.instance.MarkCells(GameSpace.instance.fields, gameSpaceX - RANGE, gameSpaceY - RANGE, RANGE * 2 + 1, RANGE * 2 + 1, deploy ? 1 : -1);
-		}
+		GameSpace.instance.MarkCells(GameSpace.instance.fields, gameSpaceX - RANGE, gameSpaceY - RANGE, RANGE * 2 + 1, RANGE * 2 + 1, deploy ? 1 : -1);
 	}
 }

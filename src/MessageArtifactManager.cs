@@ -4,8 +4,6 @@ public class MessageArtifactManager : UnitManager {
 
 	protected override void Awake() {
 		base.Awake();
-		if (mdm == null) {
-			mdm = gameObject.AddComponent<MessageDialogManager>();
-		}
+		mdm = gameObject.AddComponent<MessageDialogManager>();
 	}
 }

@@ -46,10 +46,7 @@ public class MessageDialogManager : MonoBehaviour {
 	}
 
 	string GetCharacterName(int character) {
-		string name = null;
-		if (GameSpace.instance != null) {
-			name = GameSpace.instance.customCharacters.GetCharacterNames()[character];
-		}
+		string name = GameSpace.instance.customCharacters.GetCharacterNames()[character];
 		return name == null ? "Character " + character : name;
 	}
 

@@ -11,9 +11,6 @@ public class ScriptManager {
 			return string.Empty;
 		}
 		string path = Path.Combine(FileManager.GetScriptsDir(dir), name);
-		if (!File.Exists(path) && File.Exists(path + ".crpl")) {
-			path += ".crpl";
-		}
 		if (!File.Exists(path)) {
 			Debug.Log("Script not found: " + name);
 			return string.Empty;

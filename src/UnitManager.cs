@@ -42,18 +42,20 @@ public class UnitManager : MonoBehaviour {
 	private bool footprintDeployed = false;
 
 	protected virtual void Awake() {
-		if (GameSpace.instance != null) {
-			uid = GameSpace.instance.nextUID++;
-			GameSpace.instance.units.Add(this);
-		}
+		uid = GameSpace.instance.nextUID++;
+		GameSpace.instance.units.Add(this);
 	}
 
 	void Start() {
-		if (GameSpace.instance != null) {
-			transform.position = GameSpace.instance.CellToPixel(gameSpaceX, gameSpaceY);
-			if (createFootprint && isLanded) {
-				DeployFootprint();
-			}
+		transform.position = GameSpace.instance.CellToPixel(gameSpaceX, gameSpaceY);
+		Redeploy();
+	}
+
+	// Takes the footprint off the map and, when the unit takes map space, puts it back.
+	public void Redeploy() {
+		UndeployFootprint();
+		if (createFootprint) {
+			DeployFootprint();
 		}
 	}
 
@@ -64,7 +66,7 @@ public class UnitManager : MonoBehaviour {
 		UndeployFootprint();
 		gameSpaceX = x;
 		gameSpaceY = y;
-		if (GameSpace.instance != null && moveTransform) {
+		if (moveTransform) {
 			transform.position = GameSpace.instance.CellToPixel(x, y);
 		}
 		if (deployed) {
@@ -81,9 +83,7 @@ public class UnitManager : MonoBehaviour {
 
 	protected virtual void OnDestroy() {
 		UndeployFootprint();
-		if (GameSpace.instance != null) {
-			GameSpace.instance.units.Remove(this);
-		}
+		GameSpace.instance.units.Remove(this);
 		foreach (CrplCore core in crplCores) {
 			CrplCore.ReturnCoreToPool(core);
 		}
@@ -100,7 +100,7 @@ public class UnitManager : MonoBehaviour {
 		foreach (CrplCore core in crplCores.ToArray()) {
 			core.GameUpdate(true);
 		}
-		if (destroyMode > 0 && GameSpace.instance != null) {
+		if (destroyMode > 0) {
 			GameSpace.instance.effects.Add("destroy " + gameObject.name + " " + destroyMode);
 		}
 		if (destroyMode == 2) {
@@ -156,7 +156,7 @@ public class UnitManager : MonoBehaviour {
 	}
 
 	public void DeployFootprint() {
-		if (footprintDeployed || GameSpace.instance == null) {
+		if (footprintDeployed) {
 			return;
 		}
 		GameSpace.instance.MarkCells(GameSpace.instance.footprints, FootprintX(), FootprintY(), unitGameSpaceWidth, unitGameSpaceHeight, 1);
@@ -164,7 +164,7 @@ public class UnitManager : MonoBehaviour {
 	}
 
 	public void UndeployFootprint() {
-		if (!footprintDeployed || GameSpace.instance == null) {
+		if (!footprintDeployed) {
 			return;
 		}
 		GameSpace.instance.MarkCells(GameSpace.instance.footprints, FootprintX(), FootprintY(), unitGameSpaceWidth, unitGameSpaceHeight, -1);

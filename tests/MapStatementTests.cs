@@ -3,11 +3,6 @@ using Xunit;
 
 public class MapStatementTests
 {
-	static string[] Trace(CrplCore core)
-	{
-		return core.GetTraceLog().TrimEnd('\n').Split('\n');
-	}
-
 	[Fact]
 	public void CellValuesComeBackAndTheMapEdgeReadsEmpty()
 	{
@@ -16,7 +11,7 @@ public class MapStatementTests
 			"3 3 0.75 setdigitalis 3 3 getdigitalis 3 3 getdigitalisraw 3 3 1 setvoid 3 3 getvoid trace3\n" +
 			"-1 0 5 setterrain -1 0 getterrain 64 3 9 setcreeper 64 3 getcreeper 0 64 getdigitalis mapwidth mapheight trace5\n" +
 			"3 3 2 getdeepestcreepercell 3 3 1 iscreeperinrange 3 3 1 1 damagecreeper 3 3 getcreeper trace4 endonce", 1);
-		string[] t = Trace(core);
+		string[] t = CrplTests.Trace(core);
 		Assert.Equal("7 3.5 3.5", t[0]);
 		Assert.Equal("0.75 750000 1", t[1]);
 		Assert.Equal("0 0 0 64 64", t[2]);
@@ -31,7 +26,7 @@ public class MapStatementTests
 			"0 0 4 0 1 pathfindterrain getlistcount 0 0 4 0 9 pathfindterrain getlistcount 0 0 2 1 1 pathfindterrain getlistcount trace3\n" +
 			"0 0 4 0 1 pathfindterrain ->p <-p 0 getlistelement <-p 1 getlistelement <-p 20 getlistelement <-p 21 getlistelement trace4\n" +
 			"2 0 floodfillterrain getlistcount 0 0 4 0 isterrainlos 0 4 4 4 isterrainlos trace3 endonce", 1);
-		string[] t = Trace(core);
+		string[] t = CrplTests.Trace(core);
 		Assert.Equal("22 10 0", t[0]);
 		Assert.Equal("0 0 4 0", t[1]);
 		Assert.Equal("6 0 1", t[2]);
@@ -41,7 +36,7 @@ public class MapStatementTests
 	public void PausingStopsCoresThatDidNotAsk()
 	{
 		CrplCore core = CrplTests.Run("\"tick\" trace <-n 1 add ->n <-n 3 eq if pausegame endif", 5);
-		Assert.Equal(3, Trace(core).Length);
+		Assert.Equal(3, CrplTests.Trace(core).Length);
 		Assert.True(GameSpace.instance.paused);
 		int frames = GameSpace.instance.gameTimeFrames;
 		World.Frames(2);
@@ -51,10 +46,10 @@ public class MapStatementTests
 			"getgametimeframes getscore getadditionalscore trace3\n:awake true operatewhilepaused");
 		CrplCore other = World.Find("Emitter").GetComponent<UnitManager>().AddCrplCore("other.crpl");
 		World.Frames(1);
-		Assert.Equal(new string[] { "1", "90 42 42" }, Trace(other));
+		Assert.Equal(new string[] { "1", "90 42 42" }, CrplTests.Trace(other));
 		Assert.False(GameSpace.instance.paused);
 		World.Frames(1);
-		Assert.Equal(4, Trace(core).Length);
+		Assert.Equal(4, CrplTests.Trace(core).Length);
 	}
 
 	[Fact]
@@ -70,7 +65,7 @@ public class MapStatementTests
 		Assert.Equal("Character 0: Go", World.Find("MessageLabel").GetComponent<UILabel>().text);
 		Assert.True(World.Shows("label \"Read me\""));
 		World.Click("Dismiss");
-		Assert.Equal(new string[] { "1", "0", "0", "0", "1" }, Trace(core));
+		Assert.Equal(new string[] { "1", "0", "0", "0", "1" }, CrplTests.Trace(core));
 		Assert.False(World.Shows("label \"Read me\""));
 	}
 
@@ -80,13 +75,15 @@ public class MapStatementTests
 		CrplCore core = CrplTests.Run("\"Space\" getkeydown 0 getmousebutton getmousecell trace4", 1);
 		Input.SetKey(KeyCode.Space, true);
 		Input.SetButton(0, true);
-		Vector3 cell = Camera.main.WorldToScreenPoint(GameSpace.instance.CellToPixel(10, 20));
-		Input.MoveMouse(cell.x, cell.y);
+		// The main camera, orthographic at the origin, sees 2 * orthographicSize units over the screen's height.
+		float unit = 2f * Camera.main.orthographicSize / Screen.height;
+		Vector3 cell = GameSpace.instance.CellToPixel(10, 20);
+		Input.MoveMouse(cell.x / unit + Screen.width / 2f, cell.y / unit + Screen.height / 2f);
 		World.Frames(1);
 		Input.SetKey(KeyCode.Space, false);
 		Input.SetButton(0, false);
 		World.Frames(1);
-		string[] t = Trace(core);
+		string[] t = CrplTests.Trace(core);
 		Assert.Equal("1 1 10 20", t[1]);
 		Assert.StartsWith("0 0", t[2]);
 		System.IO.File.WriteAllText(System.IO.Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), "once 5 6 setscreencoords getcamerapositon endonce");
@@ -94,7 +91,7 @@ public class MapStatementTests
 		System.IO.File.WriteAllText(System.IO.Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), "once 5 6 setscreencoords getcameraposition trace3 endonce");
 		core.Compile();
 		World.Frames(1);
-		Assert.Equal("44 460 0", Trace(core)[3]);
+		Assert.Equal("44 460 0", CrplTests.Trace(core)[3]);
 	}
 
 	[Fact]
@@ -105,7 +102,7 @@ public class MapStatementTests
 			"7 4 isdigitalisconnected 9 4 1 setdigitalisraw 9 4 isdigitalisconnected trace2\n" +
 			"2 3 1.5 -2 setfieldcell 2 3 getfieldcell 3 2.0 enabletowerfield 6 4 getfieldcell trace4\n" +
 			"\"boom\" 1 2 createeffect 10 makerain 1 2 3 4 5 6 setcreepercolors getcreepercolors trace2 endonce", 1);
-		string[] t = Trace(core);
+		string[] t = CrplTests.Trace(core);
 		Assert.Equal("1 0", t[0]);
 		Assert.Equal("1.5 -2 2 0", t[1]);
 		Assert.Equal("5 6", t[2]);

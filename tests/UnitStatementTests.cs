@@ -5,11 +5,6 @@ using Xunit;
 // Scripts on the CRPLTower (uid 1, cell 4,4) of the Game scene; the Emitter is uid 2 at 12,4.
 public class UnitStatementTests
 {
-	static string[] Trace(CrplCore core)
-	{
-		return core.GetTraceLog().TrimEnd('\n').Split('\n');
-	}
-
 	[Fact]
 	public void CreatedUnitReportsItsTypeAndMissingIdsGiveNone()
 	{
@@ -17,7 +12,7 @@ public class UnitStatementTests
 			"once \"COLLECTOR\" 30 30 createunit ->u <-u getunittype trace\n" +
 			"\"NOSUCH\" 1 1 createunit trace 999 getunittype stringlength 999 CONST_HEALTH getunitattribute trace2\n" +
 			"999 CONST_HEALTH 5 setunitattribute 999 0 destroy \"still\" trace self trace endonce", 1);
-		Assert.Equal(new string[] { "COLLECTOR", "0", "0 0", "still", "1" }, Trace(core));
+		Assert.Equal(new string[] { "COLLECTOR", "0", "0 0", "still", "1" }, CrplTests.Trace(core));
 		UnitManager created = GameSpace.instance.GetUnit(core.GetVar("u").GetInt());
 		Assert.Equal(30, created.gameSpaceX);
 		Assert.Equal("Collector", created.gameObject.name);
@@ -31,7 +26,7 @@ public class UnitStatementTests
 			"self CONST_MAXAMMO 50 setunitattribute self CONST_CONNECTABLE false setunitattribute self CONST_CELLWIDTH 5 setunitattribute\n" +
 			"2 CONST_PACKETREQUESTDELAY 7 setunitattribute 2 CONST_PACKETREQUESTDELAY getunitattribute self CONST_MAXAMMO getunitattribute trace2\n" +
 			"self CONST_DESTROYMODE 9 setunitattribute self CONST_DESTROYMODE getunitattribute trace endonce", 1);
-		Assert.Equal(new string[] { "14 12", "7 50", "3" }, Trace(core));
+		Assert.Equal(new string[] { "14 12", "7 50", "3" }, CrplTests.Trace(core));
 		CRPLTowerManager tower = World.Find("CRPLTower").GetComponent<CRPLTowerManager>();
 		Assert.False(tower.CONNECTABLE);
 		Assert.Equal(1, GameSpace.instance.footprints[6 + 4 * GameSpace.instance.mapWidth]);
@@ -48,7 +43,7 @@ public class UnitStatementTests
 	{
 		CrplCore core = CrplTests.Run("once 8 4 0.5 queuemove 8 8 1 queuemove 10 suspendmove getqueuedmovecount trace endonce", 11);
 		UnitManager tower = World.Find("CRPLTower").GetComponent<UnitManager>();
-		Assert.Equal("2", Trace(core)[0]);
+		Assert.Equal("2", CrplTests.Trace(core)[0]);
 		Assert.Equal(4, tower.gameSpaceX);
 		World.Frames(8);
 		Assert.Equal(8, tower.gameSpaceX);
@@ -62,7 +57,7 @@ public class UnitStatementTests
 		File.WriteAllText(Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), "once 20 20 1 queuemove 30 30 1 queuemove abortmove getqueuedmovecount clearqueuedmoves getqueuedmovecount trace2 endonce");
 		core.Compile();
 		World.Frames(1);
-		Assert.Equal("1 0", Trace(core)[1]);
+		Assert.Equal("1 0", CrplTests.Trace(core)[1]);
 	}
 
 	[Fact]
@@ -73,7 +68,7 @@ public class UnitStatementTests
 			"4 4 8 getunitcountinrange trace 4 4 8 getallunitsinrange trace4 4 4 8 getenemyunitsinrange trace3\n" +
 			"4 4 30 getnearestgroundenemy trace 5 5 1 10 1 createrunner pop 6 6 9 9 1 createspore pop\n" +
 			"getrunnercount getglobalrunnercount getcommandnodecount trace3 endonce", 1);
-		Assert.Equal(new string[] { "2 2 0", "1", "1 2 8 3", "2 8 2", "2", "1 1 0" }, Trace(core));
+		Assert.Equal(new string[] { "2 2 0", "1", "1 2 8 3", "2 8 2", "2", "1 1 0" }, CrplTests.Trace(core));
 	}
 
 	[Fact]
@@ -84,7 +79,7 @@ public class UnitStatementTests
 			"\"extra\" 255 0 0 128 setimagecolor \"extra\" 1.5 setimagerotation\n" +
 			"\"extra\" getimagepositionx trace \"extra\" getimagescale trace2 \"extra\" getimagecolor trace4 \"extra\" getimagerotation trace\n" +
 			"\"none\" getimagescalex trace \"Hello\" settext \"tip\" setpopuptext removeimages \"extra\" getimagescalex trace endonce", 1);
-		string[] t = Trace(core);
+		string[] t = CrplTests.Trace(core);
 		Assert.Equal("2.5", t[0]);
 		Assert.Equal("1 2", t[1]);
 		Assert.Equal("255 0 0 128", t[2]);
@@ -103,7 +98,7 @@ public class UnitStatementTests
 		CrplCore core = CrplTests.Run(
 			"self 1 eq if once 2 \"test.crpl\" addscripttounit 2 \"test.crpl\" \"team\" \"red\" setscriptvar\n" +
 			"2 \"test.crpl\" \"team\" getscriptvar \"team\" \"red\" getcoreswithvar trace3 endonce endif", 1);
-		Assert.Equal("red 2 1", Trace(core)[0]);
+		Assert.Equal("red 2 1", CrplTests.Trace(core)[0]);
 		Assert.Single(World.Find("Emitter").GetComponent<UnitManager>().GetCrplCores());
 	}
 
@@ -117,7 +112,7 @@ public class UnitStatementTests
 		core.Compile();
 		World.Frames(2);
 		Assert.Contains("log: bye", Engine.TakeOutput());
-		Assert.Equal("0", Trace(core)[0]);
+		Assert.Equal("0", CrplTests.Trace(core)[0]);
 		Assert.Null(GameSpace.instance.GetUnit(2));
 		Assert.Null(GameSpace.instance.GetUnit(3));
 		Assert.Null(World.Find("SporeTower"));
@@ -131,7 +126,7 @@ public class UnitStatementTests
 		CrplCore core = CrplTests.Run(
 			"once \"PULSECANNON\" 3 setbuildlimit \"TechFireRate\" 2 settechlimit \"TechFireRate\" gettechlimit\n" +
 			"9 4 settechartifacttype 9 gettechartifacttype 2 gettechartifacttype \"g1\" artifactcollected trace4 endonce", 1);
-		Assert.Equal("2 4 -1 0", Trace(core)[0]);
+		Assert.Equal("2 4 -1 0", CrplTests.Trace(core)[0]);
 		Assert.Equal(3, UnitSettings.GetUnitLimit(UnitSettings.UNIT_PULSECANNON));
 		Assert.Equal("1 / 3", World.Find("PulseCannonBuildLabel").GetComponent<UILabel>().text);
 		UnitSettings.SetUnitData(UnitSettings.UNIT_PULSECANNON, -1, 1);

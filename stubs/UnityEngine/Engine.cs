@@ -1,6 +1,6 @@
 // Stand-in of the Unity engine (UnityEngine): the scene, the frame loop the host calls, time,
 // input, the screen, the application, logging and the web. Nothing draws pixels: what a user would
-// see is written to Engine.output and GUI.drawn as text.
+// see is printed by the host from Engine.TakeOutput and GUI.drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ namespace UnityEngine
 		static GameObject lastPointed;
 
 		// Lines for the host to print: logs, sounds, opened addresses, level loads.
-		public static List<string> output = new List<string>();
+		static List<string> output = new List<string>();
 		// The host's builders of the scenes it knows, by level name.
 		public static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		public static bool quit;
@@ -100,8 +100,8 @@ namespace UnityEngine
 
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-		// Calls a message method by name, with or without its one argument; false when there is none.
-		public static bool Call(Component c, string method, object arg)
+		// Calls a message method by name, with or without its one argument, where the component has it.
+		public static void Call(Component c, string method, object arg)
 		{
 			Type t = c.GetType();
 			string key = t.FullName + ":" + method;
@@ -117,29 +117,21 @@ namespace UnityEngine
 				}
 				methods[key] = m;
 			}
-			if (m == null) return false;
-			object result = m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg });
-			if (result is IEnumerator && c is MonoBehaviour) ((MonoBehaviour)c).StartCoroutine((IEnumerator)result);
-			return true;
+			if (m != null) m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg });
 		}
 
 		internal static void Step(Coroutine co)
 		{
 			if (co.done) return;
 			if (!co.routine.MoveNext()) { co.done = true; return; }
-			object w = co.routine.Current;
-			if (w is WaitForSeconds) co.waitFor = Time.time + ((WaitForSeconds)w).seconds;
-			else if (w is IEnumerator) co.waitFor = co.owner.StartCoroutine((IEnumerator)w);
-			else co.waitFor = w;
+			co.waitFor = co.routine.Current;
+			co.resumeAt = co.waitFor is WaitForSeconds ? Time.time + ((WaitForSeconds)co.waitFor).seconds : Time.time;
 		}
 
+		// null or a number: the next frame; WaitForSeconds: once its time has passed; WWW: once done.
 		static bool Ready(Coroutine co)
 		{
-			object w = co.waitFor;
-			if (w is float) return Time.time >= (float)w - 1e-4f;
-			if (w is WWW) return ((WWW)w).isDone;
-			if (w is Coroutine) return ((Coroutine)w).done;
-			return true;
+			return Time.time >= co.resumeAt - 1e-4f && (!(co.waitFor is WWW) || ((WWW)co.waitFor).isDone);
 		}
 
 		public static Object Clone(Object original)
@@ -245,7 +237,6 @@ namespace UnityEngine
 			Each("FixedUpdate");
 			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
 			{
-				if (rb.isKinematic) continue;
 				if (rb.useGravity) rb.velocity += Physics.gravity * Time.fixedDeltaTime;
 				rb.transform.position = rb.transform.position + rb.velocity * Time.fixedDeltaTime;
 			}
@@ -394,7 +385,7 @@ namespace UnityEngine
 			return 0f;
 		}
 
-		public static void ResetInputAxes() { mouseDelta = Vector2.zero; mouseScrollDelta = Vector2.zero; }
+		public static void ResetInputAxes() { mouseDelta = new Vector2(0, 0); mouseScrollDelta = new Vector2(0, 0); }
 
 		public static KeyCode Parse(string name)
 		{
@@ -427,8 +418,8 @@ namespace UnityEngine
 		{
 			keysDown.Clear(); keysUp.Clear();
 			for (int i = 0; i < 3; i++) { buttonsDown[i] = false; buttonsUp[i] = false; }
-			mouseDelta = Vector2.zero;
-			mouseScrollDelta = Vector2.zero;
+			mouseDelta = new Vector2(0, 0);
+			mouseScrollDelta = new Vector2(0, 0);
 		}
 	}
 

@@ -21,9 +21,7 @@ namespace UnityEngine
 		public int fontSize;
 		public FontStyle fontStyle;
 		public TextAnchor alignment;
-		public bool wordWrap;
-		public bool richText;
-		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), onHover = new GUIStyleState(), active = new GUIStyleState(), onNormal = new GUIStyleState();
+		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), onHover = new GUIStyleState();
 		public RectOffset margin = new RectOffset(), padding = new RectOffset(), border = new RectOffset();
 		public Vector2 contentOffset;
 
@@ -32,7 +30,6 @@ namespace UnityEngine
 		public GUIStyle(GUIStyle other)
 		{
 			name = other.name; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
-			wordWrap = other.wordWrap; richText = other.richText;
 			margin = new RectOffset(other.margin.left, other.margin.right, other.margin.top, other.margin.bottom);
 			padding = new RectOffset(other.padding.left, other.padding.right, other.padding.top, other.padding.bottom);
 			normal.textColor = other.normal.textColor;
@@ -63,10 +60,8 @@ namespace UnityEngine
 	public class GUIContent
 	{
 		public string text = string.Empty;
-		public Texture image;
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; }
 	}
 
 	public class GUILayoutOption { }
@@ -170,7 +165,6 @@ namespace UnityEngine
 			return value;
 		}
 
-		internal static string Text(GUIContent c) { return c == null ? string.Empty : (c.text != null && c.text != string.Empty ? c.text : (c.image != null ? "<image>" : string.Empty)); }
 
 		public static Rect Window(int id, Rect rect, WindowFunction func, string title, GUIStyle style)
 		{
@@ -196,15 +190,14 @@ namespace UnityEngine
 
 		public static void Label(string text, params GUILayoutOption[] o) { GUI.Record("label \"" + text + "\""); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] o) { Label(text); }
-		public static void Label(GUIContent c, params GUILayoutOption[] o) { Label(GUI.Text(c)); }
 		public static void Box(string text, params GUILayoutOption[] o) { GUI.Record("box \"" + text + "\""); }
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] o) { Box(text); }
 		public static void Box(Texture t, GUIStyle style, params GUILayoutOption[] o) { Box(t == null ? string.Empty : "<image " + t.width + "x" + t.height + ">"); }
 
 		public static bool Button(string text, params GUILayoutOption[] o) { return GUI.DoButton(text); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] o) { return GUI.DoButton(text); }
-		public static bool Button(GUIContent c, params GUILayoutOption[] o) { return GUI.DoButton(GUI.Text(c)); }
-		public static bool Button(GUIContent c, GUIStyle style, params GUILayoutOption[] o) { return GUI.DoButton(GUI.Text(c)); }
+		public static bool Button(GUIContent c, params GUILayoutOption[] o) { return GUI.DoButton(c.text); }
+		public static bool Button(GUIContent c, GUIStyle style, params GUILayoutOption[] o) { return GUI.DoButton(c.text); }
 
 		public static string TextField(string text, params GUILayoutOption[] o) { return GUI.DoField("field", text); }
 		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] o) { return GUI.DoField("field", text); }

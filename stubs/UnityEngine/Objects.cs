@@ -19,13 +19,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
 		public static Object Instantiate(Object original) { return Engine.Clone(original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Engine.Clone(original);
-			GameObject go = o as GameObject;
-			if (go != null) { go.transform.position = position; go.transform.rotation = rotation; }
-			return o;
-		}
 		public static void Destroy(Object o) { Engine.Destroy(o); }
 
 		public static T[] FindObjectsOfType<T>() where T : Component
@@ -34,12 +27,6 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.AllObjects())
 				if (go.activeInHierarchy) foreach (Component c in go.components) if (c is T && c) found.Add((T)c);
 			return found.ToArray();
-		}
-
-		public static T FindObjectOfType<T>() where T : Component
-		{
-			T[] all = FindObjectsOfType<T>();
-			return all.Length > 0 ? all[0] : null;
 		}
 
 		internal Object ShallowCopy() { Object o = (Object)MemberwiseClone(); o.instanceID = nextID++; return o; }
@@ -114,13 +101,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponentsInChildren<T>() where T : class
-		{
-			List<T> list = new List<T>();
-			foreach (GameObject go in Engine.Hierarchy(this)) foreach (Component c in go.components) if (c is T && !c.destroyed) list.Add(c as T);
-			return list.ToArray();
-		}
-
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject go in Engine.AllObjects())
@@ -150,34 +130,22 @@ namespace UnityEngine
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
 		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(method, value, options); }
 		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(method, value, options); }
 	}
 
 	public class Behaviour : Component
 	{
-		bool isEnabled = true;
-		public bool enabled
-		{
-			get { return isEnabled; }
-			set
-			{
-				if (isEnabled == value) return;
-				isEnabled = value;
-				if (awoken && gameObject.activeInHierarchy) Engine.Call(this, value ? "OnEnable" : "OnDisable", null);
-			}
-		}
+		public bool enabled = true;
 	}
 
 	public class Coroutine
 	{
 		internal IEnumerator routine;
 		internal object waitFor;
+		internal float resumeAt;
 		internal bool done;
 		internal MonoBehaviour owner;
 	}
@@ -271,7 +239,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public float far = 1000f;
 
 		public static Camera main
@@ -297,34 +264,22 @@ namespace UnityEngine
 			return transform.position + new Vector3((p.x - Screen.width / 2f) * unit, (p.y - Screen.height / 2f) * unit, p.z);
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			float unit = 2f * orthographicSize / Screen.height;
-			Vector3 d = p - transform.position;
-			return new Vector3(d.x / unit + Screen.width / 2f, d.y / unit + Screen.height / 2f, d.z);
-		}
-
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
 	}
 
 	public class Collider : Component { }
 	public class BoxCollider : Collider { }
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Acceleration }
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public float mass = 1f;
 		public bool useGravity = true;
-		public bool isKinematic;
 
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			if (mode == ForceMode.Force) velocity += force * (Time.fixedDeltaTime / mass);
-			else if (mode == ForceMode.Acceleration) velocity += force * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Impulse) velocity += force / mass;
-			else velocity += force;
+			velocity += force * Time.fixedDeltaTime;
 		}
 	}
 
@@ -356,15 +311,13 @@ namespace UnityEngine
 	{
 		public Shader shader;
 		public int renderQueue = 2000;
-		public Color color = Color.white;
-		public Texture mainTexture;
 		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : string.Empty; }
 
 		public Material(Material source)
 		{
-			shader = source.shader; renderQueue = source.renderQueue; color = source.color; mainTexture = source.mainTexture;
+			shader = source.shader; renderQueue = source.renderQueue;
 			name = source.name;
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
@@ -378,14 +331,12 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
 	public class Renderer : Component
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }
