@@ -7,7 +7,7 @@ set -e
 cd "$(dirname "$0")/.."
 dotnet build Scripts.slnx -v quiet -nologo >/dev/null
 PORT=${PORT:-8765}
-mono stubs/ScoreServer/bin/Debug/net48/ScoreServer.exe "$PORT" >/dev/null &
+mono stubs/ScoreServer/bin/Debug/net48/ScoreServer.exe "$PORT" >/dev/null 2>&1 &
 SERVER=$!
 trap 'kill $SERVER 2>/dev/null' EXIT
 GAME_HOME=${GAME_HOME:-$HOME}

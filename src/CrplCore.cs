@@ -174,6 +174,11 @@ public partial class CrplCore {
         messageDialogOkTitle = null;
         messageDialogCancelTitle = null;
 
+        // The field and the arrow go with the core.
+        DisableTowerField();
+        if (indicatorArrow) {
+            UnityEngine.Object.Destroy(indicatorArrow);
+        }
         baseUnit = null;
 
         preProcessed = false;
@@ -181,7 +186,6 @@ public partial class CrplCore {
 
         operateWhilePaused = false;
         showTraceLog = false;
-        towerFieldRadius = -1;
         indicatorArrow = null;
     }
 

@@ -46,23 +46,31 @@ public partial class CrplCore {
         Run(false);
     }
 
-    // Runs one function to its end, leaving the main body's place as it was.
+    // Runs one function to its end, leaving the main body's place and loops as they were.
     void RunFunction(int funcIndex) {
         int savedIndex = currentCommandIndex;
         Stack<int> savedCalls = callStack;
+        Stack<Data> savedLoops = loopStack;
         callStack = new Stack<int>();
+        loopStack = new Stack<Data>();
         currentCommandIndex = funcIndex + 1;
         Run(true);
         callStack = savedCalls;
+        loopStack = savedLoops;
         currentCommandIndex = savedIndex;
     }
 
-    // Leaves a function; false when the body being run has ended.
+    // Leaves a function, and the loops opened in it; false when the body being run has ended.
     bool Return(bool function) {
         if (callStack.Count > 0) {
             currentCommandIndex = callStack.Pop();
+            int loopDepth = callStack.Pop();
+            while (loopStack.Count > loopDepth) {
+                loopStack.Pop();
+            }
             return true;
         }
+        loopStack.Clear();
         if (!function) {
             currentCommandIndex = 0;
         }
@@ -82,6 +90,7 @@ public partial class CrplCore {
                 traceQueue.Enqueue("WARNING: Too many commands in one update; stopped at line " + commands[currentCommandIndex].lineNumber);
                 currentCommandIndex = 0;
                 callStack.Clear();
+                loopStack.Clear();
                 return;
             }
             Command c = commands[currentCommandIndex];
@@ -106,6 +115,8 @@ public partial class CrplCore {
                         return;
                     }
                 } else if (s == STATEMENT.CALL) {
+                    // The loop depth to return to, under the place to return to.
+                    callStack.Push(loopStack.Count);
                     callStack.Push(next);
                     next = c.jump + 1;
                 } else {

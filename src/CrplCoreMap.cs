@@ -196,6 +196,17 @@ public partial class CrplCore {
         cam.position = new Vector3(moveX ? x : cam.position.x, moveY ? y : cam.position.y, cam.position.z);
     }
 
+    // Takes the core's tower field off the map.
+    void DisableTowerField() {
+        if (towerFieldRadius >= 0) {
+            foreach (int cell in CellsInRange(baseUnit.gameSpaceX, baseUnit.gameSpaceY, towerFieldRadius)) {
+                Game().fieldX[cell] = 0;
+                Game().fieldY[cell] = 0;
+            }
+            towerFieldRadius = -1;
+        }
+    }
+
     int ExecuteMap(Command c, int next) {
         STATEMENT s = c.statement;
         GameSpace g = Game();
@@ -372,13 +383,7 @@ public partial class CrplCore {
         case STATEMENT.DISABLETOWERFIELD: {
             // ENABLETOWERFIELD ( radius strength -- ) pushes away from the unit (pulls when negative).
             float strength = 0;
-            if (towerFieldRadius >= 0) {
-                foreach (int cell in CellsInRange(baseUnit.gameSpaceX, baseUnit.gameSpaceY, towerFieldRadius)) {
-                    g.fieldX[cell] = 0;
-                    g.fieldY[cell] = 0;
-                }
-                towerFieldRadius = -1;
-            }
+            DisableTowerField();
             if (s == STATEMENT.ENABLETOWERFIELD) {
                 strength = GetFloatFromStack();
                 towerFieldRadius = GetIntFromStack();

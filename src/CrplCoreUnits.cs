@@ -123,7 +123,8 @@ public partial class CrplCore {
         case CONST_UNIT_ATTRIBUTES.DESTROYMODE: return new Data(t != null ? t.destroyMode : -1);
         case CONST_UNIT_ATTRIBUTES.SHOWHEALTHBAR: return new Data(u.showHealthBar ? 1 : 0);
         case CONST_UNIT_ATTRIBUTES.SHOWAMMOBAR: return new Data(u.showAmmoBar ? 1 : 0);
-        default: return new Data(u.showAmmoACBar ? 1 : 0);
+        case CONST_UNIT_ATTRIBUTES.SHOWAMMOACBAR: return new Data(u.showAmmoACBar ? 1 : 0);
+        default: return new Data(0);
         }
     }
 
@@ -173,7 +174,7 @@ public partial class CrplCore {
         case CONST_UNIT_ATTRIBUTES.DESTROYMODE: if (t != null) t.destroyMode = Mathf.Clamp(i, -1, 3); break;
         case CONST_UNIT_ATTRIBUTES.SHOWHEALTHBAR: u.showHealthBar = b; break;
         case CONST_UNIT_ATTRIBUTES.SHOWAMMOBAR: u.showAmmoBar = b; break;
-        default: u.showAmmoACBar = b; break;
+        case CONST_UNIT_ATTRIBUTES.SHOWAMMOACBAR: u.showAmmoACBar = b; break;
         }
     }
 

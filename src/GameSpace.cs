@@ -82,6 +82,9 @@ public class GameSpace : MonoBehaviour {
 
 	void Awake() {
 		instance = this;
+		if (appStartTime == 0) {
+			appStartTime = DateTime.Now.Ticks;
+		}
 		int cells = mapWidth * mapHeight;
 		footprints = new int[cells];
 		fields = new int[cells];
@@ -137,12 +140,13 @@ public class GameSpace : MonoBehaviour {
 		UnitManager unit = (UnitManager)go.AddComponent(manager);
 		unit.gameSpaceX = x;
 		unit.gameSpaceY = y;
+		go.transform.position = CellToPixel(x, y);
 		return unit;
 	}
 
 	public UnitManager GetUnit(int uid) {
 		foreach (UnitManager u in units) {
-			if (u.uid == uid && !u.isDestroyed) {
+			if (u.uid == uid) {
 				return u;
 			}
 		}

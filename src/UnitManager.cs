@@ -97,6 +97,9 @@ public class UnitManager : MonoBehaviour {
 			return;
 		}
 		isDestroyed = true;
+		if (destroyMode < 0 && this is CRPLTowerManager) {
+			destroyMode = ((CRPLTowerManager)this).destroyMode;
+		}
 		foreach (CrplCore core in crplCores.ToArray()) {
 			core.GameUpdate(true);
 		}

@@ -34,8 +34,8 @@ public class UnitSettings {
 		{"TechMoveSpeed", 5}, {"TechFireRate", 5}, {"TechFireRange", 5}
 	};
 
-	// Limits (-1 unlimited) and costs by unit name.
-	static Dictionary<string, int> limits = new Dictionary<string, int>();
+	// Limits (-1 unlimited) and costs by unit name; one Forge unless the map says none.
+	static Dictionary<string, int> limits = new Dictionary<string, int>() { {UNIT_NUMEN, 1} };
 	static Dictionary<string, int> costs = new Dictionary<string, int>();
 
 	public static int GetUnitLimit(string unitName) {

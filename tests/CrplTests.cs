@@ -141,8 +141,8 @@ public class CrplTests
 			"2 0 do 2 0 do 2 0 do k j i trace3 loop loop loop\n" +
 			"0 ->n while <-n 3 lt repeat <-n 1 add ->n <-n 2 eq if break endif endwhile <-n trace\n" +
 			"10 0 do i 2 eq if break endif loop stacksize trace\n" +
-			"1 0 do @f loop\n" +
-			":f \"f\" trace return \"never\" trace", 1);
+			"3 0 do @f i trace loop 2 0 do i 1 eq if return endif loop\n" +
+			":f 5 0 do i 1 eq if return endif loop \"never\" trace", 1);
 		string[] t = Trace(core);
 		Assert.Equal("2", t[0]);
 		Assert.Equal("0 0 0", t[1]);
@@ -150,8 +150,9 @@ public class CrplTests
 		Assert.Equal("1 1 1", t[8]);
 		Assert.Equal("2", t[9]);
 		Assert.Equal("0", t[10]);
-		Assert.Equal("f", t[11]);
-		Assert.Equal(12, t.Length);
+		Assert.Equal("0 1 2", t[11] + " " + t[12] + " " + t[13]);
+		Assert.Equal(14, t.Length);
+		Assert.Empty(core.loopStack);
 	}
 
 	[Fact]

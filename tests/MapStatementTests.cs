@@ -75,10 +75,9 @@ public class MapStatementTests
 		CrplCore core = CrplTests.Run("\"Space\" getkeydown 0 getmousebutton getmousecell trace4", 1);
 		Input.SetKey(KeyCode.Space, true);
 		Input.SetButton(0, true);
-		// The main camera, orthographic at the origin, sees 2 * orthographicSize units over the screen's height.
-		float unit = 2f * Camera.main.orthographicSize / Screen.height;
-		Vector3 cell = GameSpace.instance.CellToPixel(10, 20);
-		Input.MoveMouse(cell.x / unit + Screen.width / 2f, cell.y / unit + Screen.height / 2f);
+		// The main camera shows one world unit a pixel, centred on the map.
+		Vector3 cell = GameSpace.instance.CellToPixel(10, 20) - Camera.main.transform.position;
+		Input.MoveMouse(cell.x + Screen.width / 2f, cell.y + Screen.height / 2f);
 		World.Frames(1);
 		Input.SetKey(KeyCode.Space, false);
 		Input.SetButton(0, false);

@@ -112,12 +112,16 @@ public class UnitStatementTests
 		core.Compile();
 		World.Frames(2);
 		Assert.Contains("log: bye", Engine.TakeOutput());
-		Assert.Equal("0", CrplTests.Trace(core)[0]);
+		Assert.Equal("1", CrplTests.Trace(core)[0]);
 		Assert.Null(GameSpace.instance.GetUnit(2));
 		Assert.Null(GameSpace.instance.GetUnit(3));
 		Assert.Null(World.Find("SporeTower"));
 		Assert.NotNull(World.Find("Collector"));
 		Assert.Contains("destroy Emitter 2", GameSpace.instance.effects);
+		CRPLTowerManager tower = World.Find("CRPLTower").GetComponent<CRPLTowerManager>();
+		tower.destroyMode = 2;
+		tower.DestroyUnit(-1);
+		Assert.Contains("destroy CRPLTower 2", GameSpace.instance.effects);
 	}
 
 	[Fact]

@@ -12,6 +12,9 @@ public static class Program
 		SplashManager.SetDefaultCulture();
 		string scene = args.Length > 0 ? args[0] : "MainMenu";
 		Scenes.mapFolder = args.Length > 1 ? args[1] : null;
+		// Results takes the DMD code and the GUID of the mission that was played.
+		if (scene == "Results" && args.Length > 1) ResultsManager.dmdCode = args[1];
+		if (scene == "Results" && args.Length > 2) ResultsManager.missionGUID = args[2];
 		string server = Environment.GetEnvironmentVariable("SCORE_SERVER");
 		if (server != null && server != string.Empty)
 		{
@@ -29,7 +32,13 @@ public static class Program
 			if (line == string.Empty || line.StartsWith("#")) continue;
 			Console.WriteLine("> " + line);
 			if (line == "quit") break;
-			if (!Command(line))
+			// A missing or bad argument is answered like an unknown command.
+			bool done = false;
+			try { done = Command(line); }
+			catch (FormatException) { }
+			catch (OverflowException) { }
+			catch (IndexOutOfRangeException) { }
+			if (!done)
 			{
 				Console.WriteLine("commands: click TEXT [N] | type N TEXT | toggle N | pick N K | slide N VALUE | press NAME | point [NAME] | mouse B | hold KEY | release KEY | key KEY | move X Y | drag DX DY [B] | scroll V | resize W H | frames N | wait S | quit");
 				continue;

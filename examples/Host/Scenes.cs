@@ -97,8 +97,11 @@ public static class Scenes
 
 	public static void Game()
 	{
-		MainCamera();
+		Camera cam = MainCamera();
 		GameSpace gs = Add<GameSpace>("GameSpace", null);
+		// One world unit a pixel, centred on the map.
+		cam.orthographicSize = Screen.height / 2f;
+		cam.transform.position = new Vector3(gs.mapWidth * GameSpace.CELL_SIZE / 2f, gs.mapHeight * GameSpace.CELL_SIZE / 2f, 0);
 		gs.skin = new GUISkin();
 		gs.worldEditorDir = mapFolder;
 		gs.commandCenter = Add<CommandCenter>("CommandCenter", null);

@@ -117,13 +117,21 @@ namespace UnityEngine
 				}
 				methods[key] = m;
 			}
-			if (m != null) m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg });
+			if (m == null) return;
+			try { m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg }); }
+			catch (TargetInvocationException e) { LogException(e.InnerException); }
 		}
+
+		// As Unity does with an exception a component throws: logged, and the frame goes on.
+		static void LogException(Exception e) { Print("exception: " + e.GetType().Name + ": " + e.Message); }
 
 		internal static void Step(Coroutine co)
 		{
 			if (co.done) return;
-			if (!co.routine.MoveNext()) { co.done = true; return; }
+			bool more = false;
+			try { more = co.routine.MoveNext(); }
+			catch (Exception e) { LogException(e); }
+			if (!more) { co.done = true; return; }
 			co.waitFor = co.routine.Current;
 			co.resumeAt = co.waitFor is WaitForSeconds ? Time.time + ((WaitForSeconds)co.waitFor).seconds : Time.time;
 		}

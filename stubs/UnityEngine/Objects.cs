@@ -18,6 +18,18 @@ namespace UnityEngine
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
+		// As in Unity, a destroyed object equals null.
+		public static bool operator ==(Object a, Object b)
+		{
+			if (ReferenceEquals(a, null)) return !b;
+			if (ReferenceEquals(b, null)) return !a;
+			return ReferenceEquals(a, b);
+		}
+
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public override bool Equals(object o) { return base.Equals(o); }
+		public override int GetHashCode() { return base.GetHashCode(); }
+
 		public static Object Instantiate(Object original) { return Engine.Clone(original); }
 		public static void Destroy(Object o) { Engine.Destroy(o); }
 
