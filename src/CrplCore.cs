@@ -176,9 +176,7 @@ public partial class CrplCore {
 
         // The field and the arrow go with the core.
         DisableTowerField();
-        if (indicatorArrow) {
-            UnityEngine.Object.Destroy(indicatorArrow);
-        }
+        DestroyIndicatorArrow();
         baseUnit = null;
 
         preProcessed = false;
@@ -186,7 +184,6 @@ public partial class CrplCore {
 
         operateWhilePaused = false;
         showTraceLog = false;
-        indicatorArrow = null;
     }
 
     ~CrplCore() {

@@ -450,15 +450,13 @@ public partial class CrplCore {
         case STATEMENT.ISPAUSED:
             PushBool(g.paused);
             break;
-        case STATEMENT.GETSCORE:
-            stack.Push(new Data(g.additionalScore));
-            break;
         case STATEMENT.SETADDITIONALSCORE:
             g.additionalScore = GetIntFromStack();
             break;
         case STATEMENT.ADDADDITIONALSCORE:
             g.additionalScore += GetIntFromStack();
             break;
+        case STATEMENT.GETSCORE:
         case STATEMENT.GETADDITIONALSCORE:
             stack.Push(new Data(g.additionalScore));
             break;

@@ -38,6 +38,13 @@ public partial class CrplCore {
         }
     }
 
+    void DestroyIndicatorArrow() {
+        if (indicatorArrow) {
+            UnityEngine.Object.Destroy(indicatorArrow);
+        }
+        indicatorArrow = null;
+    }
+
     UnitManager GetUnitFromStack() {
         return Game().GetUnit(GetIntFromStack());
     }
@@ -610,10 +617,7 @@ public partial class CrplCore {
             break;
         }
         case STATEMENT.DESTROYINDICATORARROW:
-            if (indicatorArrow) {
-                UnityEngine.Object.Destroy(indicatorArrow);
-            }
-            indicatorArrow = null;
+            DestroyIndicatorArrow();
             break;
         case STATEMENT.ISEDITMODE:
             PushBool(GameSpace.GetWorldEditorDir() != null);

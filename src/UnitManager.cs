@@ -47,7 +47,6 @@ public class UnitManager : MonoBehaviour {
 	}
 
 	void Start() {
-		transform.position = GameSpace.instance.CellToPixel(gameSpaceX, gameSpaceY);
 		Redeploy();
 	}
 

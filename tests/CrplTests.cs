@@ -19,6 +19,13 @@ public class CrplTests
 		return core;
 	}
 
+	// Writes the test script anew and compiles it into the core.
+	public static bool Recompile(CrplCore core, string script)
+	{
+		File.WriteAllText(Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), script);
+		return core.Compile();
+	}
+
 	public static string[] Trace(CrplCore core)
 	{
 		return core.GetTraceLog().TrimEnd('\n').Split('\n');
@@ -53,8 +60,7 @@ public class CrplTests
 		World.Frames(2);
 		Assert.Equal(4, Trace(core).Length);
 		CrplCore other = World.Find("Emitter").GetComponent<UnitManager>().AddCrplCore("test.crpl");
-		File.WriteAllText(Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), "\"p\" trace :awake true operatewhilepaused");
-		other.Compile();
+		Recompile(other, "\"p\" trace :awake true operatewhilepaused");
 		World.Frames(2);
 		Assert.Equal(new string[] { "p", "p" }, Trace(other));
 		GameSpace.instance.paused = false;

@@ -85,10 +85,8 @@ public class MapStatementTests
 		string[] t = CrplTests.Trace(core);
 		Assert.Equal("1 1 10 20", t[1]);
 		Assert.StartsWith("0 0", t[2]);
-		System.IO.File.WriteAllText(System.IO.Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), "once 5 6 setscreencoords getcamerapositon endonce");
-		Assert.False(core.Compile());
-		System.IO.File.WriteAllText(System.IO.Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), "once 5 6 setscreencoords getcameraposition trace3 endonce");
-		core.Compile();
+		Assert.False(CrplTests.Recompile(core, "once 5 6 setscreencoords getcamerapositon endonce"));
+		CrplTests.Recompile(core, "once 5 6 setscreencoords getcameraposition trace3 endonce");
 		World.Frames(1);
 		Assert.Equal("44 460 0", CrplTests.Trace(core)[3]);
 	}

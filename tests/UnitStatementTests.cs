@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -54,8 +53,7 @@ public class UnitStatementTests
 		Assert.Equal(1, GameSpace.instance.footprints[8 + 9 * GameSpace.instance.mapWidth]);
 		Assert.Equal(0, GameSpace.instance.footprints[4 + 4 * GameSpace.instance.mapWidth]);
 		core.SetVar("x", new CrplCore.Data(0));
-		File.WriteAllText(Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), "once 20 20 1 queuemove 30 30 1 queuemove abortmove getqueuedmovecount clearqueuedmoves getqueuedmovecount trace2 endonce");
-		core.Compile();
+		CrplTests.Recompile(core, "once 20 20 1 queuemove 30 30 1 queuemove abortmove getqueuedmovecount clearqueuedmoves getqueuedmovecount trace2 endonce");
 		World.Frames(1);
 		Assert.Equal("1 0", CrplTests.Trace(core)[1]);
 	}
@@ -108,8 +106,7 @@ public class UnitStatementTests
 		CrplCore core = CrplTests.Run(":destroyed \"bye\" debug", 1);
 		UnitManager emitter = World.Find("Emitter").GetComponent<UnitManager>();
 		CrplCore other = emitter.AddCrplCore("test.crpl");
-		File.WriteAllText(Path.Combine(GameSpace.GetWorldEditorDir(), "scripts", "test.crpl"), "once 2 2 destroy 2 CONST_ISDESTROYED getunitattribute trace 3 100 damage destroyallenemyunits endonce");
-		core.Compile();
+		CrplTests.Recompile(core, "once 2 2 destroy 2 CONST_ISDESTROYED getunitattribute trace 3 100 damage destroyallenemyunits endonce");
 		World.Frames(2);
 		Assert.Contains("log: bye", Engine.TakeOutput());
 		Assert.Equal("1", CrplTests.Trace(core)[0]);
