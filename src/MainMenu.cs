@@ -215,6 +215,14 @@ public class MainMenu : MonoBehaviour
 
 	void UpdateCheck()
 	{
+		updateChecked = true;
+		System.Net.WebClient client = new System.Net.WebClient();
+		client.UploadValuesCompleted += new System.Net.UploadValuesCompletedEventHandler(UpdateCallback);
+
+		System.Collections.Specialized.NameValueCollection data = new System.Collections.Specialized.NameValueCollection();
+		data.Add("version", Version.GAME_VERSION.ToString());
+
+		client.UploadValuesAsync(new System.Uri(GameSettings.scoreServer + "updateCheck.php"), "POST", data);
 	}
 
 	void UpdateCallback(object sender, System.Net.UploadValuesCompletedEventArgs e)

@@ -121,6 +121,37 @@ public class MainMenuTests
 		Assert.False(global::MainMenu.jumpIntoWorldMachine);
 	}
 
+	// The menu asks the server once a run; only a higher version opens the update panel.
+	[Fact]
+	public void UpdatePanelOpensForAHigherVersionOnly()
+	{
+		ScoreServer server = new ScoreServer();
+		int port = ResultsTests.FreePort();
+		server.Start(port);
+		try
+		{
+			foreach (string version in new string[] { "off", "1.79", "1.80" })
+			{
+				World.NewHome();
+				GameSettings.licenseAccepted = true;
+				GameSettings.scoreServer = "http://127.0.0.1:" + port + "/";
+				GameSettings.checkForUpdate = version != "off";
+				server.latestVersion = version == "off" ? "1.80" : version;
+				World.SetStatic(typeof(MainMenu), "updateChecked", false);
+				World.Load("MainMenu");
+				System.Threading.Thread.Sleep(500);
+				World.Frames(1);
+				Assert.Equal(version == "1.80", World.Find("UpdatePanel").active);
+			}
+		}
+		finally
+		{
+			server.Stop();
+			GameSettings.checkForUpdate = true;
+			World.SetStatic(typeof(MainMenu), "newVersionAvailable", false);
+		}
+	}
+
 	[Fact]
 	public void LoadFileOpensTheBrowserAndLoadsTheChosenFile()
 	{

@@ -29,7 +29,7 @@ public class ResultsTests : System.IDisposable
 		ResultsManager.dmdCode = null;
 	}
 
-	static int FreePort()
+	internal static int FreePort()
 	{
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();

@@ -72,21 +72,21 @@ public static class Program
 			UICamera.Click(go);
 			break;
 		case "point": Physics.pointed = rest == string.Empty ? null : Find(rest); break;
-		case "mouse": Input.SetButton(int.Parse(a[0]), true); Engine.Frame(); Input.SetButton(int.Parse(a[0]), false); break;
+		case "mouse": Input.SetButton(int.Parse(a[0]), true); Frame(); Input.SetButton(int.Parse(a[0]), false); break;
 		case "hold": Input.SetKey(Input.Parse(a[0]), true); break;
 		case "release": Input.SetKey(Input.Parse(a[0]), false); break;
-		case "key": Input.SetKey(Input.Parse(a[0]), true); Engine.Frame(); Input.SetKey(Input.Parse(a[0]), false); break;
+		case "key": Input.SetKey(Input.Parse(a[0]), true); Frame(); Input.SetKey(Input.Parse(a[0]), false); break;
 		case "move": Input.MoveMouse(float.Parse(a[0], inv), float.Parse(a[1], inv)); break;
 		case "drag":
 			int b = a.Length > 2 ? int.Parse(a[2]) : 0;
 			Input.SetButton(b, true);
 			Input.MoveMouse(Input.mousePosition.x + float.Parse(a[0], inv), Input.mousePosition.y + float.Parse(a[1], inv));
-			Engine.Frame();
+			Frame();
 			Input.SetButton(b, false);
 			break;
 		case "scroll": Input.mouseScrollDelta = new Vector2(0, float.Parse(a[0], inv)); break;
 		case "resize": Screen.SetResolution(int.Parse(a[0]), int.Parse(a[1]), false); break;
-		case "frames": for (int i = 2; i < int.Parse(a[0]); i++) Engine.Frame(); break;
+		case "frames": for (int i = 2; i < int.Parse(a[0]); i++) Frame(); break;
 		case "wait": System.Threading.Thread.Sleep((int)(float.Parse(a[0], inv) * 1000)); break;
 		case "quit": Engine.quit = true; return true;
 		default: return false;
@@ -105,12 +105,20 @@ public static class Program
 		return found;
 	}
 
+	// A frame takes its real time at the game's target frame rate, as in Unity, so answers from
+	// the network come in while frames run.
+	static void Frame()
+	{
+		Engine.Frame();
+		if (Application.targetFrameRate > 0) System.Threading.Thread.Sleep(1000 / Application.targetFrameRate);
+	}
+
 	// Runs a frame, waits for the web, runs another to draw the result, and prints the screen.
 	static void Step()
 	{
-		Engine.Frame();
+		Frame();
 		for (int i = 0; i < 500 && WWW.pending > 0; i++) System.Threading.Thread.Sleep(10);
-		Engine.Frame();
+		Frame();
 		Console.WriteLine("=== " + Application.loadedLevelName + " frame " + Time.frameCount + " ===");
 		foreach (string s in GUI.drawn) Console.WriteLine("  " + s);
 		foreach (GameObject go in Engine.AllObjects())

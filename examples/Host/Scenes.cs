@@ -83,6 +83,7 @@ public static class Scenes
 		Label("PopupHelpLabel", m.popupHelp.transform);
 		m.popupHelp.SetActive(false);
 		m.updatePanel = Make("UpdatePanel", null, false);
+		Label("UpdateLabel", m.updatePanel.transform).text = "A new version is available.";
 	}
 
 	public static void Results()

@@ -1,5 +1,6 @@
 // Stand-in of the online score server: listens on 127.0.0.1 only, keeps scores in memory and
-// answers the three pages the game posts to (submitScore.php, scoreQuery.php, dmdNameQuery.php).
+// answers the four pages the game posts to (submitScore.php, scoreQuery.php, dmdNameQuery.php,
+// and updateCheck.php with the latest version it was started with: ScoreServer.exe PORT [VERSION]).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,12 +21,14 @@ public class ScoreServer
 	const string KEY = "RC4_KEY_PLACEHOLDER";
 	public List<Record> records = new List<Record>();
 	public Dictionary<string, string> dmdNames = new Dictionary<string, string>();
+	public string latestVersion = "0";
 	HttpListener listener = new HttpListener();
 
 	public static int Main(string[] args)
 	{
 		int port = args.Length > 0 ? int.Parse(args[0]) : 8765;
 		ScoreServer server = new ScoreServer();
+		if (args.Length > 1) server.latestVersion = args[1];
 		server.Start(port);
 		Console.WriteLine("score server on http://127.0.0.1:" + port + "/");
 		System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
@@ -63,6 +66,7 @@ public class ScoreServer
 			if (path.EndsWith("/submitScore.php")) answer = Submit(Get(form, "scoredata"));
 			else if (path.EndsWith("/scoreQuery.php")) answer = Query(Get(form, "gameUID"), Get(form, "sort"), Get(form, "timefilter"), Get(form, "userfilter"), Get(form, "groupfilter"));
 			else if (path.EndsWith("/dmdNameQuery.php")) answer = NameQuery(Get(form, "gameUID"));
+			else if (path.EndsWith("/updateCheck.php")) answer = "VER=" + latestVersion;
 			else { context.Response.StatusCode = 404; answer = "not found"; }
 		}
 		byte[] bytes = Encoding.UTF8.GetBytes(answer);
