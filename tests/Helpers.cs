@@ -66,6 +66,16 @@ public static class World
 		return null;
 	}
 
+	// A port nothing listens on, for a score server of the test's own.
+	public static int FreePort()
+	{
+		System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
 	// Runs frames until the condition holds, for answers from another thread.
 	public static bool Until(Func<bool> condition)
 	{

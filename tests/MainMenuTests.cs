@@ -126,7 +126,7 @@ public class MainMenuTests
 	public void UpdatePanelOpensForAHigherVersionOnly()
 	{
 		ScoreServer server = new ScoreServer();
-		int port = ResultsTests.FreePort();
+		int port = World.FreePort();
 		server.Start(port);
 		try
 		{

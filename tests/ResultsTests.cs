@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -12,7 +11,7 @@ public class ResultsTests : System.IDisposable
 	public ResultsTests()
 	{
 		World.NewHome();
-		int port = FreePort();
+		int port = World.FreePort();
 		server.Start(port);
 		GameSettings.scoreServer = "http://127.0.0.1:" + port + "/scores/";
 		GameSettings.userName = string.Empty;
@@ -27,15 +26,6 @@ public class ResultsTests : System.IDisposable
 	{
 		server.Stop();
 		ResultsManager.dmdCode = null;
-	}
-
-	internal static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
 	}
 
 	static void Record(string guid)
@@ -98,7 +88,7 @@ public class ResultsTests : System.IDisposable
 	{
 		Record(GUID);
 		HttpListener refuser = new HttpListener();
-		int port = FreePort();
+		int port = World.FreePort();
 		refuser.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		refuser.Start();
 		string posted = null;
