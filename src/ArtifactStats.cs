@@ -113,6 +113,11 @@ public class ArtifactStats
     
     public static void SetData(ArtifactData ad)
     {
+        if (!initialized)
+        {
+            SaveGameManager.LoadArtifactStats();
+            initialized = true;
+        }
         if (data == null)
         {
             data = new Dictionary<string, ArtifactData>();

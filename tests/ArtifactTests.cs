@@ -17,6 +17,9 @@ public class ArtifactTests
 		ArtifactStats.SetData(new ArtifactStats.ArtifactData(ArtifactStats.ARTIFACT_TYPE.SHIELD_KEY, "k2", "Key", 6, "m2", 1));
 		ArtifactStats.SetData(new ArtifactStats.ArtifactData(ArtifactStats.ARTIFACT_TYPE.PROSPECTOR_TYPE1, "p1", "Mass", 7, "m3", 100));
 		NewRun();
+		ArtifactStats.SetData(new ArtifactStats.ArtifactData(ArtifactStats.ARTIFACT_TYPE.SHIELD_KEY, "k3", "Key", 8, "m4", 2));
+		NewRun();
+		Assert.Equal(1, ArtifactStats.GetArtifactCount(2, ArtifactStats.ARTIFACT_TYPE.SHIELD_KEY));
 		Assert.Equal(2, ArtifactStats.GetArtifactCount(1, ArtifactStats.ARTIFACT_TYPE.SHIELD_KEY));
 		Assert.Equal(1, ArtifactStats.GetArtifactCount(100, ArtifactStats.ARTIFACT_TYPE.PROSPECTOR_TYPE1));
 		Assert.Equal(0, ArtifactStats.GetArtifactCount(100, ArtifactStats.ARTIFACT_TYPE.SHIELD_KEY));
