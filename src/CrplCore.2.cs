@@ -529,7 +529,8 @@ public partial class CrplCore{
                             else {
                                 substr = XMLHelper.DecodeFrom64(split[1]);
                             }
-                            string[] datums = substr.Split(',');
+                            // An empty payload is an empty list, not one empty element.
+                            string[] datums = substr == string.Empty ? new string[0] : substr.Split(',');
                             foreach(string datum in datums){
                                 Data d = new Data();
                                 // Each element parses with the same version as its parent. Its own

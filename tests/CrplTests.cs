@@ -215,6 +215,8 @@ public class CrplTests
 		d.Deserialize("4:" + v1List, 1);
 		Assert.Equal(2, d.GetList().Count);
 		Assert.Equal(CrplCore.Data.TYPE.NULL, d.GetList()[1].GetType());
+		d.Deserialize("4:", 2);
+		Assert.Empty(d.GetList());
 		d.Deserialize(string.Empty, 2);
 		Assert.Equal(CrplCore.Data.TYPE.LIST, d.GetType());
 
