@@ -56,7 +56,7 @@ public class SGT_GravityReceiver : SGT_Monobehaviour
 			foreach (var gravitySource in gravitySources)
 			{
 				// Pulls from all sources add up, each taken at this body's world position.
-				rigidbody.AddForce(gravitySource.ForceAtPoint(transform.position) * Time.fixedDeltaTime, ForceMode.Acceleration);
+				rigidbody.AddForce(gravitySource.ForceAtPoint(transform.position), ForceMode.Acceleration);
 			}
 		}
 	}

@@ -95,7 +95,8 @@ public class SpaceTests
 		Space();
 		Rigidbody body = World.Find("Body").GetComponent<Rigidbody>();
 		World.Frames(30);
-		Assert.True(body.velocity.x < 0);
+		// The star pulls with 100 / 10 squared = 1 unit/s^2, for about a second.
+		Assert.InRange(body.velocity.x, -1.3f, -0.9f);
 		Assert.Equal(0f, body.velocity.y, 5);
 		Assert.True(body.transform.position.x < 10f);
 	}
