@@ -1163,6 +1163,8 @@ public class EditMapGUI {
 		if (unitType == "CRPLTower") {
 			if (GUILayout.Button("CLOSE")) {
 				GameSpace.instance.commandCenter.terraformCommandCenter.ClearSelectedUnits();
+				GUILayout.EndHorizontal();
+				GUILayout.EndArea();
 				return;
 			}
 		} else {
@@ -1172,6 +1174,8 @@ public class EditMapGUI {
 			}
 			if (GUILayout.Button("CANCEL & CLOSE")) {
 				GameSpace.instance.commandCenter.terraformCommandCenter.ClearSelectedUnits();
+				GUILayout.EndHorizontal();
+				GUILayout.EndArea();
 				return;
 			}
 		}
@@ -1401,7 +1405,7 @@ public class EditMapGUI {
 			GUILayout.EndHorizontal();
 
 			CustomImageManager cim = null;
-			if (imageData != null) {
+			if (imageData != null && imageData.go != null) {
 				cim = imageData.go.GetComponent<CustomImageManager>();
 			}
 			GUILayout.BeginHorizontal();
@@ -1816,6 +1820,7 @@ public class EditMapGUI {
 							GUI.contentColor = Color.red;
 							if (GUILayout.Button("Reset Values", GUILayout.Width(90))) {
 								core.ClearInputVars();
+								lastCoresSelectedIndex = -999999;
 							}
 							GUI.contentColor = old;
 							GUILayout.EndHorizontal();
@@ -2041,7 +2046,7 @@ public class EditMapGUI {
 			ValidateInt(ref sporeTowerInitialDelayTEXT, sporeTowerCurrentInitialDelayTEXT, 0, 100000000);
 			ValidateInt(ref sporeTowerWaveIntervalTEXT, sporeTowerCurrentWaveIntervalTEXT, 0, 100000000);
 			ValidateInt(ref sporeTowerWaveCountTEXT, sporeTowerCurrentWaveCountTEXT, 0, 25);
-			ValidateInt(ref sporeTowerSporePayloadTEXT, sporeTowerCurrentSporePayloadTEXT, -2147, 2147);
+			ValidateFloat(ref sporeTowerSporePayloadTEXT, sporeTowerCurrentSporePayloadTEXT, -2147, 2147);
 			foreach (UnitManager u in units) {
 				if (u is SporeTowerManager) {
 					(u as SporeTowerManager).initialDelay = int.Parse(sporeTowerInitialDelayTEXT);
