@@ -233,7 +233,7 @@ public class MainMenu : MonoBehaviour
 		else
 		{
 			string webVersion = System.Text.Encoding.ASCII.GetString(e.Result);
-			webVersion.Trim();
+			webVersion = webVersion.Trim();
 			string webVersionUpper = webVersion.ToUpper();
 
 			string thisVersion = Version.GAME_VERSION.ToString();

@@ -271,7 +271,7 @@ public class ResultsManager : MonoBehaviour {
             GUILayout.EndHorizontal();
 
 
-            missionNewName = System.Text.RegularExpressions.Regex.Replace(missionNewName, "[^ 'a-zA-Z0-9_-]+$", string.Empty);
+            missionNewName = System.Text.RegularExpressions.Regex.Replace(missionNewName, "[^ 'a-zA-Z0-9_-]+", string.Empty);
             if (missionNewName.Length > 28) missionNewName = missionNewName.Substring(0, 28);
 
         } else {
@@ -350,6 +350,7 @@ public class ResultsManager : MonoBehaviour {
     #region submit score callback
 
     void SubmitScoreCallback(object sender, UploadValuesCompletedEventArgs e) {
+		((WebClient)sender).Dispose();
 		submitErrorText = null;
 		if (e.Error != null) {
 			Debug.Log("WWW Error: " + e.Error.Message);
@@ -360,6 +361,7 @@ public class ResultsManager : MonoBehaviour {
 			response = response.Trim();
 			if (response.StartsWith("1")) {
 				scoreSubmittedState = 2;
+				MissionStats.SetSubmittedScore(missionGUID, true);
 				if (dmdCode != null && missionNewName != null && missionNewName != string.Empty) {
 					missionTitle = missionNewName;
 				}
@@ -375,7 +377,6 @@ public class ResultsManager : MonoBehaviour {
 				scoreSubmittedState = 0;
 			}
 			callRetrieveScores = true;
-			MissionStats.SetSubmittedScore(missionGUID, true);
 
 		}
 	}

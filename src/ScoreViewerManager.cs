@@ -20,6 +20,7 @@ public class ScoreViewerManager : MonoBehaviour {
 	private string userfilter = string.Empty;
 	private string groupfilter = string.Empty;
 	private Vector2 scrollPos = new Vector2(0,0);
+	private int retrieveCount = 0;
 	
 	public GUISkin skin;
 	Rect windowRect;
@@ -55,10 +56,10 @@ public class ScoreViewerManager : MonoBehaviour {
 	public void RetrieveScores(string missionGUID) {
 		scoreList = null;
 		this.missionGUID = missionGUID;
-		StartCoroutine(RetrieveScoresCo());
+		StartCoroutine(RetrieveScoresCo(++retrieveCount));
 	}
 	
-	IEnumerator RetrieveScoresCo () {
+	IEnumerator RetrieveScoresCo (int retrieve) {
 		string url = GameSettings.scoreServer + "scoreQuery.php";
 		WWWForm form = new WWWForm();
 		form.AddField("gameUID", missionGUID);
@@ -69,6 +70,8 @@ public class ScoreViewerManager : MonoBehaviour {
 		WWW www = new WWW(url, form);
         
         yield return www;
+		// An answer to an earlier filter or sort is dropped.
+		if (retrieve != retrieveCount) yield break;
 		scoreList = new List<ScoreEntry>();
 		try {
 			string result = www.text;
