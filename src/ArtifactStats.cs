@@ -113,11 +113,8 @@ public class ArtifactStats
     
     public static void SetData(ArtifactData ad)
     {
-        if (!initialized)
-        {
-            SaveGameManager.LoadArtifactStats();
-            initialized = true;
-        }
+        // Loads the saved records first, so that the save below keeps them.
+        GetData(ad.artifactGUID);
         if (data == null)
         {
             data = new Dictionary<string, ArtifactData>();
