@@ -258,14 +258,14 @@ public class EditMapGUI {
 		if (GUILayout.Button("<-- Dock Left")) {
 			windowRect.x = 0;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		if (GUILayout.Button("Dock Right -->")) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		GUILayout.EndHorizontal();
 		
@@ -379,14 +379,14 @@ public class EditMapGUI {
 		if (GUILayout.Button("<-- Dock Left")) {
 			windowRect.x = 0;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		if (GUILayout.Button("Dock Right -->")) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		GUILayout.EndHorizontal();
 		
@@ -513,14 +513,14 @@ public class EditMapGUI {
 		if (GUILayout.Button("<-- Dock Left")) {
 			windowRect.x = 0;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		if (GUILayout.Button("Dock Right -->")) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		GUILayout.EndHorizontal();
 
@@ -626,14 +626,14 @@ public class EditMapGUI {
 		if (GUILayout.Button("<-- Dock Left")) {
 			windowRect.x = 0;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		if (GUILayout.Button("Dock Right -->")) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		GUILayout.EndHorizontal();
 
@@ -675,14 +675,14 @@ public class EditMapGUI {
 		if (GUILayout.Button("<-- Dock Left")) {
 			windowRect.x = 0;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		if (GUILayout.Button("Dock Right -->")) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		GUILayout.EndHorizontal();
 		
@@ -748,14 +748,14 @@ public class EditMapGUI {
 		if (GUILayout.Button("<-- Dock Left")) {
 			windowRect.x = 0;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		if (GUILayout.Button("Dock Right -->")) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		GUILayout.EndHorizontal();
 		
@@ -864,14 +864,14 @@ public class EditMapGUI {
 		if (GUILayout.Button("<-- Dock Left")) {
 			windowRect.x = 0;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		if (GUILayout.Button("Dock Right -->")) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		GUILayout.EndHorizontal();
 		
@@ -1146,14 +1146,14 @@ public class EditMapGUI {
 		if (GUILayout.Button("<-- Dock Left")) {
 			windowRect.x = 0;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		if (GUILayout.Button("Dock Right -->")) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 			windowRect.y = 0;
-			windowRect.width = 400;
-			windowRect.height = 570;
+			windowRect.width = PROPERTIES_WINDOW_WIDTH;
+			windowRect.height = PROPERTIES_WINDOW_HEIGHT;
 		}
 		GUILayout.EndHorizontal();
 		
