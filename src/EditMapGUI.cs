@@ -143,20 +143,20 @@ public class EditMapGUI {
 
 
 	//tech artifact fields
-	int techArtifactTypeTEXT = 0;
+	int techArtifactType = 0;
 	String techArtifactCountTEXT = String.Empty;
-	int techArtifactCurrentTypeTEXT = 0;
+	int techArtifactCurrentType = 0;
 	String techArtifactCurrentCountTEXT = String.Empty;
 
 	//resource pack fields
-	int resourcePackTypeTEXT = 0;
+	int resourcePackType = 0;
 	String resourcePackAmtTEXT = String.Empty;
-	int resourcePackCurrentTypeTEXT = 0;
+	int resourcePackCurrentType = 0;
 	String resourcePackCurrentAmtTEXT = String.Empty;
 
 	//prospector artifact fields
-	int prospectorArtifactTypeTEXT = 0;
-	int prospectorArtifactCurrentTypeTEXT = 0;
+	int prospectorArtifactType = 0;
+	int prospectorArtifactCurrentType = 0;
 
 	//totem fields
 	String totemStartingExperienceTEXT = String.Empty;
@@ -2182,21 +2182,21 @@ public class EditMapGUI {
 		if (first) {
 			UnitManager unit = units[0];
 
-			techArtifactTypeTEXT = (int)unit.GetComponent<TechArtifactManager>().techType;
+			techArtifactType = (int)unit.GetComponent<TechArtifactManager>().techType;
 			techArtifactCountTEXT = unit.GetComponent<TechArtifactManager>().techCount.ToString();
 			
-			techArtifactCurrentTypeTEXT = techArtifactTypeTEXT;
+			techArtifactCurrentType = techArtifactType;
 			techArtifactCurrentCountTEXT = techArtifactCountTEXT;
 		}
 		
 		GUILayout.BeginHorizontal();		
 		GUILayout.Label("Type", GUILayout.Width(150));			
-		if (GUILayout.Button("<", GUILayout.Width(20)) && techArtifactTypeTEXT > 0) {
-			techArtifactTypeTEXT--;
+		if (GUILayout.Button("<", GUILayout.Width(20)) && techArtifactType > 0) {
+			techArtifactType--;
 		}
-		GUILayout.TextField(TechArtifactManager.techNames[techArtifactTypeTEXT]);
-		if (GUILayout.Button(">", GUILayout.Width(20)) && techArtifactTypeTEXT < TechArtifactManager.techNames.Length - 1) {
-			techArtifactTypeTEXT++;
+		GUILayout.TextField(TechArtifactManager.techNames[techArtifactType]);
+		if (GUILayout.Button(">", GUILayout.Width(20)) && techArtifactType < TechArtifactManager.techNames.Length - 1) {
+			techArtifactType++;
 		}
 		GUILayout.EndHorizontal();
 		
@@ -2209,7 +2209,7 @@ public class EditMapGUI {
 			ValidateInt(ref techArtifactCountTEXT, techArtifactCurrentCountTEXT, 0, 999);
 			foreach (UnitManager u in units) {
 				if (u is TechArtifactManager) {
-					(u as TechArtifactManager).techType = (TechArtifactManager.TECH_TYPE)(int)Enum.ToObject(typeof(TechArtifactManager.TECH_TYPE), techArtifactTypeTEXT);
+					(u as TechArtifactManager).techType = (TechArtifactManager.TECH_TYPE)(int)Enum.ToObject(typeof(TechArtifactManager.TECH_TYPE), techArtifactType);
 					(u as TechArtifactManager).techCount = int.Parse(techArtifactCountTEXT);
 				}
 			}
@@ -2230,21 +2230,21 @@ public class EditMapGUI {
 		if (first) {
 			UnitManager unit = units[0];
 
-			resourcePackTypeTEXT = (int)unit.GetComponent<ResourcePackManager>().resourceType;
+			resourcePackType = (int)unit.GetComponent<ResourcePackManager>().resourceType;
 			resourcePackAmtTEXT = unit.GetComponent<ResourcePackManager>().amt.ToString();
 			
-			resourcePackCurrentTypeTEXT = resourcePackTypeTEXT;
+			resourcePackCurrentType = resourcePackType;
 			resourcePackCurrentAmtTEXT = resourcePackAmtTEXT;
 		}
 		
 		GUILayout.BeginHorizontal();		
 		GUILayout.Label("Type", GUILayout.Width(150));			
-		if (GUILayout.Button("<", GUILayout.Width(20)) && resourcePackTypeTEXT > 0) {
-			resourcePackTypeTEXT--;
+		if (GUILayout.Button("<", GUILayout.Width(20)) && resourcePackType > 0) {
+			resourcePackType--;
 		}
-		GUILayout.TextField(Enum.GetNames(typeof(ResourcePackManager.RESOURCE_TYPE))[resourcePackTypeTEXT]);
-		if (GUILayout.Button(">", GUILayout.Width(20)) && resourcePackTypeTEXT < 2) {
-			resourcePackTypeTEXT++;
+		GUILayout.TextField(Enum.GetNames(typeof(ResourcePackManager.RESOURCE_TYPE))[resourcePackType]);
+		if (GUILayout.Button(">", GUILayout.Width(20)) && resourcePackType < 2) {
+			resourcePackType++;
 		}
 		GUILayout.EndHorizontal();
 		
@@ -2257,7 +2257,7 @@ public class EditMapGUI {
 			ValidateInt(ref resourcePackAmtTEXT, resourcePackCurrentAmtTEXT, 1, 10000000);
 			foreach (UnitManager u in units) {
 				if (u is ResourcePackManager) {
-					(u as ResourcePackManager).resourceType = (ResourcePackManager.RESOURCE_TYPE)(int)Enum.ToObject(typeof(ResourcePackManager.RESOURCE_TYPE), resourcePackTypeTEXT);
+					(u as ResourcePackManager).resourceType = (ResourcePackManager.RESOURCE_TYPE)(int)Enum.ToObject(typeof(ResourcePackManager.RESOURCE_TYPE), resourcePackType);
 					(u as ResourcePackManager).amt = int.Parse(resourcePackAmtTEXT);
 					(u as ResourcePackManager).max_amt = (u as ResourcePackManager).amt;
 				}
@@ -2273,35 +2273,35 @@ public class EditMapGUI {
 		if (first) {
 			UnitManager unit = units[0];
 
-			prospectorArtifactTypeTEXT = (int)unit.GetComponent<ProspectorArtifactManager>().artifactType;
-			prospectorArtifactCurrentTypeTEXT = prospectorArtifactTypeTEXT;
+			prospectorArtifactType = (int)unit.GetComponent<ProspectorArtifactManager>().artifactType;
+			prospectorArtifactCurrentType = prospectorArtifactType;
 		}
 		
 		GUILayout.BeginHorizontal();		
 		GUILayout.Label("Type", GUILayout.Width(150));			
-		if (GUILayout.Button("<", GUILayout.Width(20)) && prospectorArtifactTypeTEXT > 1) {
-			prospectorArtifactTypeTEXT--;
+		if (GUILayout.Button("<", GUILayout.Width(20)) && prospectorArtifactType > 1) {
+			prospectorArtifactType--;
 		}
 		string artifactTypeDescription = string.Empty;
 
-		if (prospectorArtifactTypeTEXT == 1) {
+		if (prospectorArtifactType == 1) {
 			artifactTypeDescription = "Freeze";
-		} else if (prospectorArtifactTypeTEXT == 2) {
+		} else if (prospectorArtifactType == 2) {
 			artifactTypeDescription = "Mass";
-		} else if (prospectorArtifactTypeTEXT == 3) {
+		} else if (prospectorArtifactType == 3) {
 			artifactTypeDescription = "Convert";
 		}
 
 		GUILayout.TextField(artifactTypeDescription);
-		if (GUILayout.Button(">", GUILayout.Width(20)) && prospectorArtifactTypeTEXT < 3) {
-			prospectorArtifactTypeTEXT++;
+		if (GUILayout.Button(">", GUILayout.Width(20)) && prospectorArtifactType < 3) {
+			prospectorArtifactType++;
 		}
 		GUILayout.EndHorizontal();
 		
 		if (apply || GUILayout.Button("Apply")) {
 			foreach (UnitManager u in units) {
 				if (u is ProspectorArtifactManager) {
-					(u as ProspectorArtifactManager).artifactType = (ArtifactStats.ARTIFACT_TYPE)(int)Enum.ToObject(typeof(ArtifactStats.ARTIFACT_TYPE), prospectorArtifactTypeTEXT);
+					(u as ProspectorArtifactManager).artifactType = (ArtifactStats.ARTIFACT_TYPE)(int)Enum.ToObject(typeof(ArtifactStats.ARTIFACT_TYPE), prospectorArtifactType);
 				}
 			}
 			units = null;
