@@ -53,7 +53,7 @@ public class ArtifactStats
             {
                 // The type is stored as its integer value and is not range-checked, so an unknown
                 // number stays as is and matches no named type when counting.
-                artifactType = (ARTIFACT_TYPE)(System.Enum.ToObject(typeof(ARTIFACT_TYPE), XMLHelper.ReadIntNode(node, "a")));
+                artifactType = (ARTIFACT_TYPE)XMLHelper.ReadIntNode(node, "a");
             }
             else 
             {

@@ -1282,8 +1282,8 @@ public class EditMapGUI {
 				tmpImageColorAlpha = "255";
 			}
 			
-			tmpCellWidth = (unit as CRPLTowerManager).unitGameSpaceWidth.ToString();
-			tmpCellHeight = (unit as CRPLTowerManager).unitGameSpaceHeight.ToString();
+			tmpCellWidth = unit.unitGameSpaceWidth.ToString();
+			tmpCellHeight = unit.unitGameSpaceHeight.ToString();
 			tmpMaxAmmo = unit.MAX_AMMO.ToString();
 			tmpMaxACAmmo = unit.MAX_AMMOAC.ToString();
 			tmpPacketRequestRate = unit.PACKET_REQUEST_RATE.ToString();
@@ -1470,8 +1470,8 @@ public class EditMapGUI {
 
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("Take Map Space", GUILayout.Width(200));
-			(unit as CRPLTowerManager).createFootprint = GUILayout.Toggle((unit as CRPLTowerManager).createFootprint, string.Empty);
-			(unit as CRPLTowerManager).Redeploy();
+			unit.createFootprint = GUILayout.Toggle(unit.createFootprint, string.Empty);
+			unit.Redeploy();
 			GUILayout.EndHorizontal();
 			
 			GUILayout.BeginHorizontal();
@@ -1893,9 +1893,9 @@ public class EditMapGUI {
 			ValidateFloat(ref emitterProductionBaseAmtTEXT, emitterCurrentProductionBaseAmtTEXT, 0, 2000);
 			foreach (UnitManager u in units) {
 				if (u is EmitterManager) {
-					(u as EmitterManager).GetComponent<ProducerManager>().startTime = int.Parse(emitterStartDelayTEXT);
-					(u as EmitterManager).GetComponent<ProducerManager>().productionInterval = int.Parse(emitterProductionIntervalTEXT);
-					(u as EmitterManager).GetComponent<ProducerManager>().productionBaseAmt = (int)(float.Parse(emitterProductionBaseAmtTEXT) * 1000000f);
+					u.GetComponent<ProducerManager>().startTime = int.Parse(emitterStartDelayTEXT);
+					u.GetComponent<ProducerManager>().productionInterval = int.Parse(emitterProductionIntervalTEXT);
+					u.GetComponent<ProducerManager>().productionBaseAmt = (int)(float.Parse(emitterProductionBaseAmtTEXT) * 1000000f);
 				}
 			}
 			units = null;
@@ -1936,9 +1936,9 @@ public class EditMapGUI {
 			ValidateFloat(ref antiEmitterProductionBaseAmtTEXT, antiEmitterCurrentProductionBaseAmtTEXT, -2000, 0);
 			foreach (UnitManager u in units) {
 				if (u is EmitterManager) {
-					(u as EmitterManager).GetComponent<ProducerManager>().startTime = int.Parse(antiEmitterStartDelayTEXT);
-					(u as EmitterManager).GetComponent<ProducerManager>().productionInterval = int.Parse(antiEmitterProductionIntervalTEXT);
-					(u as EmitterManager).GetComponent<ProducerManager>().productionBaseAmt = (int)(float.Parse(antiEmitterProductionBaseAmtTEXT) * 1000000f);
+					u.GetComponent<ProducerManager>().startTime = int.Parse(antiEmitterStartDelayTEXT);
+					u.GetComponent<ProducerManager>().productionInterval = int.Parse(antiEmitterProductionIntervalTEXT);
+					u.GetComponent<ProducerManager>().productionBaseAmt = (int)(float.Parse(antiEmitterProductionBaseAmtTEXT) * 1000000f);
 				}
 			}
 			units = null;
@@ -2161,9 +2161,9 @@ public class EditMapGUI {
 			ValidateInt(ref inhibitorRangeTEXT, inhibitorCurrentRangeTEXT, 0, 300);
 			foreach (UnitManager u in units) {
 				if (u is InhibitorManager) {
-					(u as InhibitorManager).GetComponent<ProducerManager>().startTime = int.Parse(inhibitorStartDelayTEXT);
-					(u as InhibitorManager).GetComponent<ProducerManager>().productionInterval = int.Parse(inhibitorProductionIntervalTEXT);
-					(u as InhibitorManager).GetComponent<ProducerManager>().productionBaseAmt = (int)(float.Parse(inhibitorProductionBaseAmtTEXT) * 1000000f);
+					u.GetComponent<ProducerManager>().startTime = int.Parse(inhibitorStartDelayTEXT);
+					u.GetComponent<ProducerManager>().productionInterval = int.Parse(inhibitorProductionIntervalTEXT);
+					u.GetComponent<ProducerManager>().productionBaseAmt = (int)(float.Parse(inhibitorProductionBaseAmtTEXT) * 1000000f);
 
 					(u as InhibitorManager).DeployField(false);
 					(u as InhibitorManager).RANGE = int.Parse(inhibitorRangeTEXT);
@@ -2209,7 +2209,7 @@ public class EditMapGUI {
 			ValidateInt(ref techArtifactCountTEXT, techArtifactCurrentCountTEXT, 0, 999);
 			foreach (UnitManager u in units) {
 				if (u is TechArtifactManager) {
-					(u as TechArtifactManager).techType = (TechArtifactManager.TECH_TYPE)(int)Enum.ToObject(typeof(TechArtifactManager.TECH_TYPE), techArtifactType);
+					(u as TechArtifactManager).techType = (TechArtifactManager.TECH_TYPE)techArtifactType;
 					(u as TechArtifactManager).techCount = int.Parse(techArtifactCountTEXT);
 				}
 			}
@@ -2257,7 +2257,7 @@ public class EditMapGUI {
 			ValidateInt(ref resourcePackAmtTEXT, resourcePackCurrentAmtTEXT, 1, 10000000);
 			foreach (UnitManager u in units) {
 				if (u is ResourcePackManager) {
-					(u as ResourcePackManager).resourceType = (ResourcePackManager.RESOURCE_TYPE)(int)Enum.ToObject(typeof(ResourcePackManager.RESOURCE_TYPE), resourcePackType);
+					(u as ResourcePackManager).resourceType = (ResourcePackManager.RESOURCE_TYPE)resourcePackType;
 					(u as ResourcePackManager).amt = int.Parse(resourcePackAmtTEXT);
 					(u as ResourcePackManager).max_amt = (u as ResourcePackManager).amt;
 				}
@@ -2301,7 +2301,7 @@ public class EditMapGUI {
 		if (apply || GUILayout.Button("Apply")) {
 			foreach (UnitManager u in units) {
 				if (u is ProspectorArtifactManager) {
-					(u as ProspectorArtifactManager).artifactType = (ArtifactStats.ARTIFACT_TYPE)(int)Enum.ToObject(typeof(ArtifactStats.ARTIFACT_TYPE), prospectorArtifactType);
+					(u as ProspectorArtifactManager).artifactType = (ArtifactStats.ARTIFACT_TYPE)prospectorArtifactType;
 				}
 			}
 			units = null;

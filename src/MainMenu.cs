@@ -340,7 +340,7 @@ public class MainMenu : MonoBehaviour
 
 	public static void SetCameraSize(int screenHeight)
 	{
-		Camera.main.orthographicSize = (float)(screenHeight/2);
+		Camera.main.orthographicSize = screenHeight/2;
 	}
 
 	bool ValidateKey()

@@ -357,7 +357,7 @@ public class ResultsManager : MonoBehaviour {
 			scoreSubmittedState = 0;
 			scoreSubmitError = e.Error.Message;
 		} else {
-			string response = System.Text.Encoding.ASCII.GetString(e.Result) as string;
+			string response = System.Text.Encoding.ASCII.GetString(e.Result);
 			response = response.Trim();
 			if (response.StartsWith("1")) {
 				scoreSubmittedState = 2;
