@@ -189,8 +189,6 @@ public class EditMapGUI {
 			Start();
 		}
 		
-		GUIStyle myGUIStyle = new GUIStyle(GUI.skin.window);
-
 		if (windowRect.x > Screen.width - PROPERTIES_WINDOW_WIDTH) {
 			windowRect.x = Screen.width - PROPERTIES_WINDOW_WIDTH;
 		}
@@ -834,7 +832,7 @@ public class EditMapGUI {
 				GUILayout.Label(Path.GetFileName(ss), GUILayout.ExpandWidth(true));
 				if (GUILayout.Button("Edit", GUILayout.Width(50))) {
 					try {
-						Process p = Process.Start(ss);
+						Process.Start(ss);
 						if (!GameSettings.dontShowAgainDialogIDs.Contains(3)) {
 							needToSetAssociation = ss;
 						}

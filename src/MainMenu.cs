@@ -513,8 +513,6 @@ public class MainMenu : MonoBehaviour
 			return;
 		}
 
-		Vector3 v = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-
 		GameObject clicked = GetGameObjectUnderMouse();
 
 		if (clicked != null)

@@ -25,8 +25,6 @@ public class MessageDialogGUIHandlers : MonoBehaviour
 	
 	private MessageDialogManager GetManager(Transform t)
 	{
-		MessageDialogManager mdm = t.parent.GetComponent<MessageDialogManager>();
-		
-		return mdm;
+		return t.parent.GetComponent<MessageDialogManager>();
 	}
 }

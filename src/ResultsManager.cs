@@ -96,10 +96,6 @@ public class ResultsManager : MonoBehaviour {
 	
 	void DoScoreWindow (int windowID)
 	{
-        GUIStyle txtBigStyle = new GUIStyle();
-        txtBigStyle.fontSize = 16;
-        txtBigStyle.normal.textColor = Color.white;
-		
 		GUIStyle txtScoreStyle = new GUIStyle();
 		txtScoreStyle.fontSize = 18;
 		txtScoreStyle.normal.textColor = Color.white;
@@ -107,18 +103,6 @@ public class ResultsManager : MonoBehaviour {
 		GUIStyle txtMedStyle = new GUIStyle();
         txtMedStyle.fontSize = 16;
         txtMedStyle.normal.textColor = Color.white;
-		
-		GUIStyle txtStyle = new GUIStyle();
-        txtStyle.fontSize = 8;
-		txtStyle.margin = new RectOffset(0,0,0,0);
-		txtStyle.padding = new RectOffset(0,0,0,0);
-        txtStyle.normal.textColor = Color.white;
-		txtStyle.alignment = TextAnchor.LowerLeft;
-		
-		GUIStyle toggleStyle = new GUIStyle(GUI.skin.GetStyle("Toggle"));
-		toggleStyle.margin = new RectOffset(0,0,0,0);
-		toggleStyle.padding = new RectOffset(0,0,0,0);
-		toggleStyle.alignment = TextAnchor.UpperLeft;
 		
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();

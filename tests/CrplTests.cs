@@ -224,9 +224,7 @@ public class CrplTests
 		object m = System.Activator.CreateInstance(movement, 4, 7, 1.5f);
 		string text = (string)movement.GetMethod("Serialize").Invoke(m, null);
 		Assert.Equal("4:7:1.5:0", text);
-		object back = System.Activator.CreateInstance(movement);
-		object[] args = { "4:7:1.5:3" };
-		back = Deserialized(movement, "4:7:1.5:3");
+		object back = Deserialized(movement, "4:7:1.5:3");
 		Assert.Equal("4:7:1.5:3", (string)movement.GetMethod("Serialize").Invoke(back, null));
 		Assert.Equal("5:6:2:0", (string)movement.GetMethod("Serialize").Invoke(Deserialized(movement, "5:6:2"), null));
 	}
