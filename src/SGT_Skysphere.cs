@@ -122,7 +122,7 @@ public class SGT_Skysphere : SGT_Monobehaviour
             // Uniform scale at 90% of the far clip distance, so a unit-radius mesh stays inside
             // the far plane and is not clipped; e.g. far = 1000 gives a scale of 900 on each axis.
             var skysphereScale     = SGT_Helper.NewVector3(skysphereObserver.far) * 0.9f;
-            var skysphereLocalPos = skysphereObserver.transform.position;
+            var skyspherePosition = skysphereObserver.transform.position;
 
             // Transforms are written only when they differ, so unchanged frames make no
             // assignments.
@@ -133,7 +133,7 @@ public class SGT_Skysphere : SGT_Monobehaviour
 
             if (SGT_Helper.Approximately(skysphere.transform.position, skysphereObserver.transform.position) == false)
             {
-                skysphere.transform.position = skysphereLocalPos;
+                skysphere.transform.position = skyspherePosition;
             }
         }
     }

@@ -106,8 +106,8 @@ public class ScoreViewerManager : MonoBehaviour {
 		
 	}
 
-    public void DoEmbeddedScoreWindow(int wi) {
-        DoScoreWindow(wi);
+    public void DoEmbeddedScoreWindow(int width) {
+        DoScoreWindow(width);
     }
 
     void DoWinScoreWindow (int windowID)
@@ -115,8 +115,8 @@ public class ScoreViewerManager : MonoBehaviour {
         DoScoreWindow(WINDOW_WIDTH - 13);
     }
 
-    void DoScoreWindow(int WW) { 
-        GUILayout.BeginVertical(skin.GetStyle("BoxSemiTransparent"), GUILayout.Width(WW));
+    void DoScoreWindow(int width) { 
+        GUILayout.BeginVertical(skin.GetStyle("BoxSemiTransparent"), GUILayout.Width(width));
         if (missionTitle != null) {
             GUIStyle txtStyle = new GUIStyle();
             txtStyle.fontSize = 20;
